@@ -1,0 +1,7 @@
+namespace PelviNix
+{
+    public partial class PageFunctions
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}
