@@ -1,0 +1,82 @@
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using PelviNix.Layers.SiteCode;
+
+namespace PelviNix.Tests;
+
+/// <summary>
+/// A browser-like client of the running site: it keeps cookies, does not follow redirects, and
+/// posts a Web Forms page back with the page's hidden fields.
+/// </summary>
+public sealed class Site : IDisposable
+{
+    public const string SuperAdmin = "admin";
+    public const string SuperAdminPassword = "Admin@123";
+
+    private readonly HttpClientHandler _handler = new() { AllowAutoRedirect = false, CookieContainer = new CookieContainer() };
+
+    public Site()
+    {
+        Client = new HttpClient(_handler) { BaseAddress = new Uri("http://127.0.0.1:8080/") };
+    }
+
+    public HttpClient Client { get; }
+
+    public static string Root { get; } = FindRoot();
+
+    public async Task<string> GetStringAsync(string path)
+    {
+        var response = await Client.GetAsync(path);
+        return await response.Content.ReadAsStringAsync();
+    }
+
+    /// <summary>
+    /// Posts the page back with its hidden fields and the given fields.
+    /// </summary>
+    public Task<HttpResponseMessage> PostBackAsync(string path, string page, params (string Name, string Value)[] fields)
+    {
+        var form = new Dictionary<string, string>();
+        foreach (Match input in Regex.Matches(page, "<input[^>]*type=\"hidden\"[^>]*>"))
+        {
+            var name = Regex.Match(input.Value, "name=\"([^\"]*)\"").Groups[1].Value;
+            form[WebUtility.HtmlDecode(name)] = WebUtility.HtmlDecode(Regex.Match(input.Value, "value=\"([^\"]*)\"").Groups[1].Value);
+        }
+        foreach (var field in fields) form[field.Name] = field.Value;
+        return Client.PostAsync(path, new FormUrlEncodedContent(form));
+    }
+
+    /// <summary>
+    /// Signs in through Default.aspx and returns the answer of the sign-in postback.
+    /// </summary>
+    public async Task<HttpResponseMessage> SignInAsync(string user, string password, params (string Name, string Value)[] extra)
+    {
+        var page = await GetStringAsync("Default.aspx");
+        var fields = new List<(string, string)> { ("txtUsername", user), ("txtPassword", password), ("btnLogin.x", "1"), ("btnLogin.y", "1") };
+        fields.AddRange(extra);
+        return await PostBackAsync("Default.aspx", page, fields.ToArray());
+    }
+
+    public Task<HttpResponseMessage> SignInAsSuperAdminAsync(string password = SuperAdminPassword) =>
+        SignInAsync(SuperAdmin, password, ("cbLoginasSuperAdmin", "on"));
+
+    /// <summary>
+    /// The value of an appSettings key of the site's Web.config, as stored.
+    /// </summary>
+    public static string Setting(string key) =>
+        XDocument.Load(Path.Combine(Root, "src", "Web.config")).Descendants("add")
+            .Single(a => (string)a.Attribute("key") == key).Attribute("value")!.Value;
+
+    public static string DecryptedSetting(string key) => Cryptography.Decrypt(Setting(key));
+
+    public static string Location(HttpResponseMessage response) => response.Headers.Location?.OriginalString;
+
+    private static string FindRoot()
+    {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "src", "Web.config"))) dir = dir.Parent;
+        return dir.FullName;
+    }
+
+    public void Dispose() => Client.Dispose();
+}
