@@ -18,7 +18,7 @@ namespace PelviNix
         protected void Page_Load(object sender, EventArgs e)
         {
             // Signout
-            if (Session["UserNum"] != null)
+            if (Session["Users"] != null)
                 ErrorHandler.WriteError("Invalid URL Access attempt by User");
             FormsAuthentication.SignOut();
         }
