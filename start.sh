@@ -32,7 +32,7 @@ stop
 setting() { sed -n "s/.*key=\"$1\" value=\"\([^\"]*\)\".*/\1/p" "$root/src/Web.config"; }
 decrypt() { csharp -r:"$root/src/bin/PelviNix.dll" -e "print(PelviNix.Layers.SiteCode.Cryptography.Decrypt(\"$1\"))"; }
 read -r version cluster pgport _ < <(pg_lsclusters -h | head -n 1)
-pg_ctlcluster "$version" "$cluster" start 2>/dev/null || true
+pg_ctlcluster "$version" "$cluster" start >/dev/null 2>&1 || true
 database=$(setting DBName)
 user=$(setting DBUser)
 password=$(decrypt "$(setting DBPassword)")

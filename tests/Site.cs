@@ -57,6 +57,23 @@ public sealed class Site : IDisposable
         return await PostBackAsync("Default.aspx", page, fields.ToArray());
     }
 
+    /// <summary>
+    /// Calls a page method of Functions.aspx as the site's pages do, and returns the answer.
+    /// </summary>
+    public Task<HttpResponseMessage> PostMethodAsync(string method, object arguments) =>
+        Client.PostAsync("Functions.aspx/" + method, new StringContent(System.Text.Json.JsonSerializer.Serialize(arguments), System.Text.Encoding.UTF8, "application/json"));
+
+    /// <summary>
+    /// Calls a page method and returns what it returned (the "d" of its JSON answer).
+    /// </summary>
+    public async Task<string> CallAsync(string method, object arguments)
+    {
+        var answer = await PostMethodAsync(method, arguments);
+        answer.EnsureSuccessStatusCode();
+        using var json = System.Text.Json.JsonDocument.Parse(await answer.Content.ReadAsStringAsync());
+        return json.RootElement.GetProperty("d").ToString();
+    }
+
     public Task<HttpResponseMessage> SignInAsSuperAdminAsync(string password = SuperAdminPassword) =>
         SignInAsync(SuperAdmin, password, ("cbLoginasSuperAdmin", "on"));
 
