@@ -42,7 +42,11 @@ if [ -z "$(psql_admin -v name="$user" <<< "SELECT 1 FROM pg_roles WHERE rolname 
 fi
 if [ -z "$(psql_admin -v name="$database" <<< "SELECT 1 FROM pg_database WHERE datname = :'name';")" ]; then
     psql_admin -v name="$database" -v owner="$user" <<< "CREATE DATABASE :\"name\" OWNER :\"owner\";"
-    cat "$root/db/schema.sql" "$root/db/seed.sql" | PGPASSWORD=$password psql -h 127.0.0.1 -p "$pgport" -U "$user" -d "$database" -v ON_ERROR_STOP=1 -q
+    if ! cat "$root/db/schema.sql" "$root/db/seed.sql" | PGPASSWORD=$password psql -h 127.0.0.1 -p "$pgport" -U "$user" -d "$database" \
+            -v ON_ERROR_STOP=1 -q --single-transaction; then
+        psql_admin -v name="$database" <<< "DROP DATABASE :\"name\";"
+        exit 1
+    fi
 fi
 
 # The stand-in SQL Server on the port of the DataSource setting.

@@ -127,6 +127,54 @@ CREATE TABLE BookMarks (
     BookMarkText text NOT NULL
 );
 
+-- QA evaluation forms (surveys), their questions and each question's options with their ratings.
+CREATE TABLE Surveys (
+    SurveyID serial PRIMARY KEY,
+    UserNum integer NOT NULL,
+    Title text NOT NULL,
+    StartDate date,
+    EndDate date,
+    ActiveAfterDate integer NOT NULL DEFAULT 0,
+    IsShared integer NOT NULL DEFAULT 0,
+    IsPublished boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE SurveyQuestions (
+    QuestionID serial PRIMARY KEY,
+    SurveyID integer NOT NULL REFERENCES Surveys ON DELETE CASCADE,
+    Question text NOT NULL,
+    QuestionType integer NOT NULL DEFAULT 1,
+    DisplayOrder integer NOT NULL DEFAULT 0,
+    CommentsField integer NOT NULL DEFAULT 0
+);
+
+CREATE TABLE SurveyOptions (
+    OptionID serial PRIMARY KEY,
+    QuestionID integer NOT NULL REFERENCES SurveyQuestions ON DELETE CASCADE,
+    OptionText text NOT NULL,
+    OptionRating integer NOT NULL DEFAULT 0
+);
+
+-- Evaluations of calls against a form by an evaluator: Status 0 pending, 1 completed. An answer is
+-- the id of the chosen option, or text.
+CREATE TABLE Evaluations (
+    EvalID serial PRIMARY KEY,
+    CallID text NOT NULL REFERENCES CallInfo ON DELETE CASCADE,
+    SurveyID integer NOT NULL REFERENCES Surveys ON DELETE CASCADE,
+    EvaluatorNum integer NOT NULL,
+    IsShared boolean NOT NULL DEFAULT false,
+    Status integer NOT NULL DEFAULT 0,
+    StartDay date NOT NULL DEFAULT current_date,
+    EndDay date NOT NULL DEFAULT current_date
+);
+
+CREATE TABLE EvaluationAnswers (
+    AnswerID serial PRIMARY KEY,
+    EvalID integer NOT NULL REFERENCES Evaluations ON DELETE CASCADE,
+    QuestionID integer NOT NULL REFERENCES SurveyQuestions ON DELETE CASCADE,
+    Answer text NOT NULL DEFAULT ''
+);
+
 -- Seconds as HH:MM:SS.
 CREATE FUNCTION dbo.fn_IntToTimeFix(Seconds integer) RETURNS text
 LANGUAGE sql IMMUTABLE AS $$
@@ -154,7 +202,8 @@ CREATE VIEW CallRows AS
            substr(CI.StartTime, 1, 8) AS StartDayIDX, substr(CI.StartTime, 9, 6) AS StartTimeIDX, CI.RecorderIP AS RecorderIPIDX,
            CI.InHDD AS InHDDIDX, CI.CallIndex AS CallIndexIDX, CI.BackupID AS BackupIDIDX, CI.FileName AS AudioFileNameIDX,
            CI.VideoFileName AS VideoFileNameIDX, CI.PlayServerPort AS PlayServerPortIDX, CI.CallStatusFlag AS CallStatusFlagIDX,
-           CI.LODFlag AS LODFlagIDX, CI.BookMarkFlag AS BookMarkFlagIDX, CI.Direction AS DirectionIDX, 0 AS EvalStatusIDX
+           CI.LODFlag AS LODFlagIDX, CI.BookMarkFlag AS BookMarkFlagIDX, CI.Direction AS DirectionIDX,
+           CASE WHEN EXISTS (SELECT 1 FROM Evaluations e WHERE e.CallID = CI.CallID) THEN 1 ELSE 0 END AS EvalStatusIDX
     FROM CallInfo CI
     LEFT JOIN Users A ON A.UserNum = CI.UserNum
     LEFT JOIN Groups G ON G.GroupNum = CI.GroupNum
@@ -215,14 +264,14 @@ BEGIN
 END
 $$;
 
--- One page of a buffer table of calls, in sidx order (a column of the grid; else the search's order)
--- and sord direction.
-CREATE FUNCTION FindCalls_GetData(BufferName text, sidx text, sord text, page integer, rows integer) RETURNS SETOF CallRows
+-- One page of a per-user buffer table whose rows have the type of RowType (NULL of the view that
+-- filled it), in sidx order (a column of that view; else the buffer's idx) and sord direction.
+CREATE FUNCTION BufferPage(RowType anyelement, BufferName text, sidx text, sord text, page integer, rows integer) RETURNS SETOF anyelement
 LANGUAGE plpgsql AS $$
 DECLARE
     orderBy text := 'idx';
 BEGIN
-    IF EXISTS (SELECT 1 FROM information_schema.columns c WHERE c.table_name = 'callrows' AND c.column_name = lower(sidx)) THEN
+    IF EXISTS (SELECT 1 FROM pg_attribute a WHERE a.attrelid = pg_typeof(RowType)::text::regclass AND a.attname = lower(sidx)) THEN
         orderBy := lower(sidx);
     END IF;
     RETURN QUERY EXECUTE format('SELECT * FROM %I ORDER BY %I %s, idx LIMIT $1 OFFSET $2', BufferName, orderBy,
@@ -231,9 +280,14 @@ BEGIN
 END
 $$;
 
+CREATE FUNCTION FindCalls_GetData(BufferName text, sidx text, sord text, page integer, rows integer) RETURNS SETOF CallRows
+LANGUAGE sql AS $$
+    SELECT * FROM BufferPage(NULL::CallRows, BufferName, sidx, sord, page, rows)
+$$;
+
 CREATE FUNCTION FindCalls_GetDataPaging(BufferName text, sidx text, sord text, page integer, rows integer) RETURNS SETOF CallRows
 LANGUAGE sql AS $$
-    SELECT * FROM FindCalls_GetData(BufferName, sidx, sord, page, rows)
+    SELECT * FROM BufferPage(NULL::CallRows, BufferName, sidx, sord, page, rows)
 $$;
 
 -- Each call edit returns the number of calls it changed, 0 for an unknown call id.
@@ -348,4 +402,253 @@ BEGIN
     RETURN QUERY EXECUTE 'SELECT CI.ChannelID, CI.Ext, CI.ChannelName, CI.UserNum, A.UserName, CI.GroupNum, CI.Status'
         || ' FROM Channels CI LEFT JOIN Users A ON A.UserNum = CI.UserNum WHERE 1 = 1 ' || coalesce(OptionSTR, '') || ' ORDER BY CI.ChannelID';
 END
+$$;
+
+-- The values of a list sent as <Items><Item>value</Item>...</Items>, in order.
+CREATE FUNCTION XmlItems(Items text) RETURNS TABLE (n bigint, item text)
+LANGUAGE sql IMMUTABLE AS $$
+    SELECT t.n, coalesce(t.item, '') FROM XMLTABLE('/Items/Item' PASSING CAST(XmlItems.Items AS xml) COLUMNS n FOR ORDINALITY, item text PATH '.') t
+$$;
+
+-- Creates a form (SurveyID empty or 0) or changes one, and returns its id.
+CREATE FUNCTION SaveEvaluationForm(UserNum integer, Title text, StartDate text, EndDate text, ActiveAfterDate integer, IsShared integer,
+                                   SurveyID text) RETURNS integer
+LANGUAGE plpgsql AS $$
+DECLARE
+    id integer := nullif(nullif(SurveyID, ''), '0')::integer;
+BEGIN
+    IF id IS NULL THEN
+        INSERT INTO Surveys (UserNum, Title, StartDate, EndDate, ActiveAfterDate, IsShared)
+        VALUES (SaveEvaluationForm.UserNum, SaveEvaluationForm.Title, nullif(StartDate, '')::date, nullif(EndDate, '')::date,
+                SaveEvaluationForm.ActiveAfterDate, SaveEvaluationForm.IsShared)
+        RETURNING Surveys.SurveyID INTO id;
+    ELSE
+        UPDATE Surveys s SET Title = SaveEvaluationForm.Title, StartDate = nullif(SaveEvaluationForm.StartDate, '')::date,
+            EndDate = nullif(SaveEvaluationForm.EndDate, '')::date, ActiveAfterDate = SaveEvaluationForm.ActiveAfterDate,
+            IsShared = SaveEvaluationForm.IsShared
+        WHERE s.SurveyID = id;
+    END IF;
+    RETURN id;
+END
+$$;
+
+-- Adds a question with its options (UpdateQID empty or 0) or replaces one, and returns its id.
+CREATE FUNCTION SaveEvaluationQuestion(UserNum integer, Question text, QuestionType integer, DisplayOrder integer, CommentsField text,
+                                       OptionText text, OptionsRating text, SurveyID integer, UpdateQID text) RETURNS integer
+LANGUAGE plpgsql AS $$
+DECLARE
+    id integer := nullif(nullif(UpdateQID, ''), '0')::integer;
+    comments integer := CASE WHEN lower(CommentsField) IN ('1', 'true') THEN 1 ELSE 0 END;
+BEGIN
+    IF id IS NULL THEN
+        INSERT INTO SurveyQuestions (SurveyID, Question, QuestionType, DisplayOrder, CommentsField)
+        VALUES (SaveEvaluationQuestion.SurveyID, SaveEvaluationQuestion.Question, SaveEvaluationQuestion.QuestionType,
+                SaveEvaluationQuestion.DisplayOrder, comments)
+        RETURNING SurveyQuestions.QuestionID INTO id;
+    ELSE
+        UPDATE SurveyQuestions q SET Question = SaveEvaluationQuestion.Question, QuestionType = SaveEvaluationQuestion.QuestionType,
+            DisplayOrder = SaveEvaluationQuestion.DisplayOrder, CommentsField = comments
+        WHERE q.QuestionID = id;
+        DELETE FROM SurveyOptions o WHERE o.QuestionID = id;
+    END IF;
+    INSERT INTO SurveyOptions (QuestionID, OptionText, OptionRating)
+    SELECT id, t.item, coalesce(nullif(r.item, ''), '0')::integer
+    FROM XmlItems(OptionText) t LEFT JOIN XmlItems(OptionsRating) r ON r.n = t.n
+    ORDER BY t.n;
+    RETURN id;
+END
+$$;
+
+CREATE FUNCTION DeleteEvaluationQuestion(QuestionID integer, SurveyID integer) RETURNS integer
+LANGUAGE sql AS $$
+    WITH deleted AS (DELETE FROM SurveyQuestions q WHERE q.QuestionID = DeleteEvaluationQuestion.QuestionID
+                     AND q.SurveyID = DeleteEvaluationQuestion.SurveyID RETURNING 1)
+    SELECT count(*)::integer FROM deleted
+$$;
+
+-- A form's total score: the best rating of each of its questions, added.
+CREATE FUNCTION SurveyScore(SurveyID integer) RETURNS integer
+LANGUAGE sql STABLE AS $$
+    SELECT coalesce(sum(best), 0)::integer FROM (
+        SELECT max(o.OptionRating) AS best FROM SurveyQuestions q JOIN SurveyOptions o ON o.QuestionID = q.QuestionID
+        WHERE q.SurveyID = SurveyScore.SurveyID GROUP BY q.QuestionID) b
+$$;
+
+-- A form as the form list shows it; its idx is the form's id.
+CREATE VIEW SurveyRows AS
+    SELECT s.SurveyID AS idx, s.Title AS TitleIDX,
+           (SELECT count(*) FROM SurveyQuestions q WHERE q.SurveyID = s.SurveyID)::integer AS QUESTIONIDX,
+           SurveyScore(s.SurveyID) AS ScoreIDX, s.StartDate AS StartOnIDX, s.EndDate AS ExpireOnIDX, s.IsPublished AS PublishIDX
+    FROM Surveys s;
+
+-- Puts every form into the caller's buffer table and returns their number.
+CREATE FUNCTION ListSurveyList(BufferName text) RETURNS integer
+LANGUAGE plpgsql AS $$
+DECLARE
+    forms integer;
+BEGIN
+    EXECUTE format('DROP TABLE IF EXISTS %I', BufferName);
+    EXECUTE format('CREATE TABLE %I AS SELECT * FROM SurveyRows', BufferName);
+    EXECUTE format('SELECT count(*) FROM %I', BufferName) INTO forms;
+    RETURN forms;
+END
+$$;
+
+CREATE FUNCTION SurveyList_GetData(BufferName text, sidx text, sord text, page integer, rows integer) RETURNS SETOF SurveyRows
+LANGUAGE sql AS $$
+    SELECT * FROM BufferPage(NULL::SurveyRows, BufferName, sidx, sord, page, rows)
+$$;
+
+CREATE FUNCTION SurveyList_GetDataPaging(BufferName text, sidx text, sord text, page integer, rows integer) RETURNS SETOF SurveyRows
+LANGUAGE sql AS $$
+    SELECT * FROM BufferPage(NULL::SurveyRows, BufferName, sidx, sord, page, rows)
+$$;
+
+CREATE FUNCTION PublishQAEvaluationForm(SurveyID integer) RETURNS integer
+LANGUAGE sql AS $$
+    WITH changed AS (UPDATE Surveys s SET IsPublished = true WHERE s.SurveyID = PublishQAEvaluationForm.SurveyID RETURNING 1)
+    SELECT count(*)::integer FROM changed
+$$;
+
+CREATE FUNCTION DeleteQAEvaluationForm(SurveyID integer) RETURNS integer
+LANGUAGE sql AS $$
+    WITH deleted AS (DELETE FROM Surveys s WHERE s.SurveyID = DeleteQAEvaluationForm.SurveyID RETURNING 1)
+    SELECT count(*)::integer FROM deleted
+$$;
+
+-- The form, its questions in display order, a question's options and an evaluation's answers to a
+-- question. The column names are quoted, as the page methods hand them on as JSON names.
+CREATE FUNCTION GetSurveyInfo(SurveyID integer)
+RETURNS TABLE ("SurveyID" integer, "Title" text, "StartDate" date, "EndDate" date, "ActiveAfterDate" integer, "IsShared" integer,
+               "IsPublished" boolean, "UserNum" integer)
+LANGUAGE sql STABLE AS $$
+    SELECT s.SurveyID, s.Title, s.StartDate, s.EndDate, s.ActiveAfterDate, s.IsShared, s.IsPublished, s.UserNum
+    FROM Surveys s WHERE s.SurveyID = GetSurveyInfo.SurveyID
+$$;
+
+CREATE FUNCTION GetSurveyQuestionsInfo(SurveyID integer)
+RETURNS TABLE ("QuestionID" integer, "SurveyID" integer, "Question" text, "QuestionType" integer, "DisplayOrder" integer, "CommentsField" integer)
+LANGUAGE sql STABLE AS $$
+    SELECT q.QuestionID, q.SurveyID, q.Question, q.QuestionType, q.DisplayOrder, q.CommentsField
+    FROM SurveyQuestions q WHERE q.SurveyID = GetSurveyQuestionsInfo.SurveyID ORDER BY q.DisplayOrder, q.QuestionID
+$$;
+
+CREATE FUNCTION GetOptionQuestionsInfo(QuestionID integer)
+RETURNS TABLE ("OptionID" integer, "QuestionID" integer, "OptionText" text, "OptionRating" integer)
+LANGUAGE sql STABLE AS $$
+    SELECT o.OptionID, o.QuestionID, o.OptionText, o.OptionRating FROM SurveyOptions o WHERE o.QuestionID = GetOptionQuestionsInfo.QuestionID
+    ORDER BY o.OptionID
+$$;
+
+CREATE FUNCTION GetOptionQuestionsAnswerInfo(QuestionID integer, EvalID integer)
+RETURNS TABLE ("AnswerID" integer, "EvalID" integer, "QuestionID" integer, "Answer" text, "OptionRating" integer)
+LANGUAGE sql STABLE AS $$
+    SELECT a.AnswerID, a.EvalID, a.QuestionID, a.Answer, o.OptionRating
+    FROM EvaluationAnswers a LEFT JOIN SurveyOptions o ON o.QuestionID = a.QuestionID AND o.OptionID::text = a.Answer
+    WHERE a.QuestionID = GetOptionQuestionsAnswerInfo.QuestionID AND a.EvalID = GetOptionQuestionsAnswerInfo.EvalID
+    ORDER BY a.AnswerID
+$$;
+
+-- Every form for UserNum 0, else the forms the user made.
+CREATE FUNCTION GetSurveyListDropDownList(UserNum integer) RETURNS TABLE ("SurveyID" integer, "Title" text)
+LANGUAGE sql STABLE AS $$
+    SELECT s.SurveyID, s.Title FROM Surveys s
+    WHERE GetSurveyListDropDownList.UserNum = 0 OR s.UserNum = GetSurveyListDropDownList.UserNum
+    ORDER BY s.Title, s.SurveyID
+$$;
+
+-- Puts a call under a form for the user to evaluate and returns the evaluation's id.
+CREATE FUNCTION AddCallToEvaluations(CallID text, SurveyID integer, IsShared text, UserNum integer) RETURNS integer
+LANGUAGE sql AS $$
+    INSERT INTO Evaluations (CallID, SurveyID, EvaluatorNum, IsShared)
+    VALUES (AddCallToEvaluations.CallID, AddCallToEvaluations.SurveyID, AddCallToEvaluations.UserNum, lower(IsShared) IN ('1', 'true'))
+    RETURNING EvalID
+$$;
+
+-- Each returns the number of evaluations it changed.
+CREATE FUNCTION CompleteEvaluations(EvalIDs text, UserNum integer) RETURNS integer
+LANGUAGE sql AS $$
+    WITH changed AS (UPDATE Evaluations e SET Status = 1, EndDay = current_date
+                     WHERE e.EvalID IN (SELECT i.item::integer FROM XmlItems(EvalIDs) i) RETURNING 1)
+    SELECT count(*)::integer FROM changed
+$$;
+
+CREATE FUNCTION ShareEvaluations(EvalIDs text, ShareFlag integer, UserNum integer) RETURNS integer
+LANGUAGE sql AS $$
+    WITH changed AS (UPDATE Evaluations e SET IsShared = ShareEvaluations.ShareFlag <> 0
+                     WHERE e.EvalID IN (SELECT i.item::integer FROM XmlItems(EvalIDs) i) RETURNING 1)
+    SELECT count(*)::integer FROM changed
+$$;
+
+CREATE FUNCTION DeleteEvaluations(EvalIDs text) RETURNS integer
+LANGUAGE sql AS $$
+    WITH deleted AS (DELETE FROM Evaluations e WHERE e.EvalID IN (SELECT i.item::integer FROM XmlItems(EvalIDs) i) RETURNING 1)
+    SELECT count(*)::integer FROM deleted
+$$;
+
+-- Removes the answers of the evaluations named for removal, then stores each answer to its question
+-- in its evaluation (the three lists go together), and returns the number stored.
+CREATE FUNCTION SaveEvaluationAnswers(Answers text, Questions text, EvalIDs text, DelAnsEvalIDs text, UserNum integer) RETURNS integer
+LANGUAGE sql AS $$
+    DELETE FROM EvaluationAnswers a WHERE a.EvalID IN (SELECT d.item::integer FROM XmlItems(DelAnsEvalIDs) d WHERE d.item <> '');
+    WITH added AS (
+        INSERT INTO EvaluationAnswers (EvalID, QuestionID, Answer)
+        SELECT e.item::integer, q.item::integer, a.item
+        FROM XmlItems(Answers) a JOIN XmlItems(Questions) q ON q.n = a.n JOIN XmlItems(EvalIDs) e ON e.n = a.n
+        RETURNING 1)
+    SELECT count(*)::integer FROM added
+$$;
+
+-- An evaluation as the evaluation list shows it; its idx is the evaluation's id. The obtained score
+-- adds up the ratings of the chosen options, the total score is the form's.
+CREATE VIEW EvalRows AS
+    SELECT e.EvalID AS idx, c.CallID AS CallIDIDX, c.UserNameIDX, c.GroupNameIDX, c.ExtIDX, c.ExtNameIDX, c.CallTimeIDX, c.CallDurationIDX,
+           c.AudioFileNameIDX, c.VideoFileNameIDX, c.StartDayIDX, c.StartTimeIDX, c.RecorderIPIDX, c.PlayServerPortIDX,
+           c.RecorderIPIDX AS RecorderNameIDX, e.EvalID AS EVALUATIONIDX, e.EvaluatorNum AS EVALUATORIDX, ev.UserName AS EVALUATORNAMEIDX,
+           e.StartDay AS EStartDayIDX, e.EndDay AS EEndDayIDX, e.IsShared AS IsSharedIDX, e.SurveyID AS SURVEYIDX, s.Title AS SURVEYNAMEIDX,
+           (SELECT count(DISTINCT a.QuestionID) FROM EvaluationAnswers a WHERE a.EvalID = e.EvalID)::integer AS QANSWERCOUNTIDX,
+           (SELECT count(*) FROM SurveyQuestions q WHERE q.SurveyID = e.SurveyID)::integer AS QCOUNTIDX,
+           (SELECT coalesce(sum(o.OptionRating), 0) FROM EvaluationAnswers a
+            JOIN SurveyOptions o ON o.QuestionID = a.QuestionID AND o.OptionID::text = a.Answer WHERE a.EvalID = e.EvalID)::integer AS OSCORECOUNTIDX,
+           SurveyScore(e.SurveyID) AS TSCORECOUNTIDX,
+           e.Status, c.UserNum, c.GroupNum, c.Ext, c.StartTime
+    FROM Evaluations e
+    JOIN CallRows c ON c.CallID = e.CallID
+    JOIN Surveys s ON s.SurveyID = e.SurveyID
+    LEFT JOIN Users ev ON ev.UserNum = e.EvaluatorNum;
+
+-- Puts the evaluations that match into the caller's buffer table, at most TotalCount of them, and
+-- returns their number. Empty dates and 0 for the form, agent or scores leave that filter out;
+-- EvaluationType 1 keeps the shared evaluations, 2 the others; an AgentRestrict other than 0 keeps
+-- the evaluations of that agent's calls. OptionSTR is SQL on CI joined to the query.
+CREATE FUNCTION CreateEvalList(BufferName text, StartDate text, EndDate text, TotalCount integer, SurveyFormID integer,
+                               EvaluationType text, AgentID integer, EvalStatus integer, MinScore integer, MaxScore integer,
+                               AgentRestrict text, OptionSTR text) RETURNS integer
+LANGUAGE plpgsql AS $$
+DECLARE
+    matches integer;
+BEGIN
+    EXECUTE format('DROP TABLE IF EXISTS %I', BufferName);
+    EXECUTE format('CREATE TABLE %I AS SELECT * FROM EvalRows LIMIT 0', BufferName);
+    EXECUTE format('INSERT INTO %I SELECT * FROM EvalRows CI', BufferName)
+        || ' WHERE CI.Status = $1 AND ($2 IS NULL OR CI.EStartDayIDX >= $2) AND ($3 IS NULL OR CI.EStartDayIDX <= $3)'
+        || ' AND ($4 = 0 OR CI.SURVEYIDX = $4) AND ($5 = 0 OR CI.UserNum = $5) AND ($6 = 0 OR CI.UserNum = $6)'
+        || ' AND ($7 = 0 AND $8 = 0 OR CI.OSCORECOUNTIDX BETWEEN $7 AND $8)'
+        || ' AND ($9 NOT IN (''1'', ''2'') OR CI.IsSharedIDX = ($9 = ''1'')) '
+        || coalesce(OptionSTR, '') || ' ORDER BY CI.idx DESC LIMIT $10'
+        USING EvalStatus, nullif(StartDate, '')::date, nullif(EndDate, '')::date, SurveyFormID, AgentID,
+              coalesce(nullif(AgentRestrict, ''), '0')::integer, MinScore, MaxScore, coalesce(EvaluationType, ''), TotalCount;
+    EXECUTE format('SELECT count(*) FROM %I', BufferName) INTO matches;
+    RETURN matches;
+END
+$$;
+
+CREATE FUNCTION GetEvalList(BufferName text, sidx text, sord text, page integer, rows integer) RETURNS SETOF EvalRows
+LANGUAGE sql AS $$
+    SELECT * FROM BufferPage(NULL::EvalRows, BufferName, sidx, sord, page, rows)
+$$;
+
+CREATE FUNCTION GetEvalListPaging(BufferName text, sidx text, sord text, page integer, rows integer) RETURNS SETOF EvalRows
+LANGUAGE sql AS $$
+    SELECT * FROM BufferPage(NULL::EvalRows, BufferName, sidx, sord, page, rows)
 $$;

@@ -94,6 +94,7 @@ public sealed class TestUser : IDisposable
 
     public void Dispose()
     {
+        Db.Scalar("DELETE FROM Surveys WHERE UserNum = $1", UserNum);
         Db.Scalar("DELETE FROM CallInfo WHERE UserNum = $1 OR GroupNum = $2", UserNum, GroupNum == 1 ? -1 : GroupNum);
         Db.Scalar("DELETE FROM Users WHERE UserNum = $1 OR GroupNum = $2", UserNum, GroupNum == 1 ? -1 : GroupNum);
         Db.Scalar("DELETE FROM Groups WHERE GroupNum = $1 AND GroupNum <> 1", GroupNum);
