@@ -15,6 +15,7 @@ CREATE TABLE Users (
     UserName text NOT NULL UNIQUE,
     Password text NOT NULL,
     GroupNum integer NOT NULL REFERENCES Groups,
+    UserID text NOT NULL DEFAULT '',
     Ext text NOT NULL DEFAULT '',
     Email text NOT NULL DEFAULT '',
     IndexNum integer NOT NULL DEFAULT 0,
@@ -651,4 +652,138 @@ $$;
 CREATE FUNCTION GetEvalListPaging(BufferName text, sidx text, sord text, page integer, rows integer) RETURNS SETOF EvalRows
 LANGUAGE sql AS $$
     SELECT * FROM BufferPage(NULL::EvalRows, BufferName, sidx, sord, page, rows)
+$$;
+
+-- What the T-SQL fragments of the report code use: + joining strings, ISNULL, CONVERT(VARCHAR, x)
+-- (VARCHAR is a column of the report queries' outer row, see ReportQuery) and the dbo helpers.
+CREATE OPERATOR + (LEFTARG = text, RIGHTARG = text, FUNCTION = textcat);
+
+CREATE FUNCTION isnull(text, text) RETURNS text
+LANGUAGE sql IMMUTABLE AS $$ SELECT coalesce($1, $2) $$;
+
+CREATE FUNCTION isnull(text, integer) RETURNS text
+LANGUAGE sql IMMUTABLE AS $$ SELECT coalesce($1, $2::text) $$;
+
+CREATE FUNCTION convert(text, anyelement) RETURNS text
+LANGUAGE sql IMMUTABLE AS $$ SELECT $2::text $$;
+
+-- The day of the week of a yyyyMMdd... start time, 1 for Sunday to 7 for Saturday.
+CREATE FUNCTION dbo.fn_getWeekDay(StartTime text) RETURNS integer
+LANGUAGE sql IMMUTABLE AS $$ SELECT extract(dow FROM to_date(substr(StartTime, 1, 8), 'YYYYMMDD'))::integer + 1 $$;
+
+-- A user name as reports show it; no user here is a hidden default one.
+CREATE FUNCTION dbo.fn_HideDefUser(UserName text) RETURNS text
+LANGUAGE sql IMMUTABLE AS $$ SELECT UserName $$;
+
+-- A report query: the select list, the calls of the day range ($1, $2 as yyyyMMdd) with the given
+-- time range, duration and option fragments and the flag filters ($3 call status bits, $4 LOD,
+-- $5 rating, $6 direction, $7 answered, $8 bookmark; 0 for any), and the grouping fragments.
+CREATE FUNCTION ReportQuery(SelectList text, TimeRange text, Duration text, OptionSTR text, GroupList text, OrderList text) RETURNS text
+LANGUAGE sql IMMUTABLE AS $$
+    SELECT 'SELECT r.* FROM (SELECT NULL::text AS varchar) tsql, LATERAL (SELECT ' || SelectList
+        || ' FROM CallInfo CI LEFT JOIN Users A ON A.UserNum = CI.UserNum LEFT JOIN Groups G ON G.GroupNum = CI.GroupNum'
+        || ' LEFT JOIN ExtInfo EI ON EI.Ext = CI.Ext'
+        || ' WHERE SUBSTRING(CI.StartTime, 1, 8) BETWEEN $1 AND $2 ' || coalesce(TimeRange, '') || ' ' || coalesce(Duration, '') || ' '
+        || coalesce(OptionSTR, '')
+        || ' AND ($3 = 0 OR CI.CallStatusFlag & $3 = $3) AND ($4 = 0 OR CI.LODFlag = 1) AND ($5 = 0 OR CI.CallRating = $5)'
+        || ' AND ($6 = 0 OR CI.Direction = $6) AND ($7 = 0 OR CI.Answered = CASE WHEN $7 = 1 THEN 1 ELSE 0 END) AND ($8 = 0 OR CI.BookMarkFlag = 1)'
+        || CASE WHEN trim(coalesce(GroupList, '')) IN ('', ',') THEN '' ELSE ' GROUP BY ' || regexp_replace(GroupList, ',\s*$', '') END
+        || ' ORDER BY ' || OrderList || ') r'
+$$;
+
+-- Calls, counted, with their total and average duration (ms), per key and year, month and day.
+CREATE FUNCTION sp_GetReport(selectKey text, selectYear text, selectMonth text, selectDay text, FromDate text, ToDate text, TimeRange text,
+                             Duration text, groupKey text, groupYear text, groupMonth text, groupDay text, OptionSTR text,
+                             CallStatusFlag integer DEFAULT 0, LODFlag integer DEFAULT 0, RatingLevel integer DEFAULT 0,
+                             CallDirection integer DEFAULT 0, CallAnswered integer DEFAULT 0, BookMarkFlag integer DEFAULT 0)
+RETURNS TABLE ("Key" text, "Year" integer, "Month" integer, "Day" integer, "Count" bigint, "Total" bigint, "Avg" bigint)
+LANGUAGE plpgsql AS $$
+BEGIN
+    RETURN QUERY EXECUTE ReportQuery(
+        '(' || selectKey || ')::text, CAST(' || selectYear || ' AS integer), CAST(' || selectMonth || ' AS integer), CAST(' || selectDay
+            || ' AS integer), count(*), sum(CI.Duration)::bigint, (sum(CI.Duration) / count(*))::bigint',
+        TimeRange, Duration, OptionSTR, coalesce(groupKey, '') || coalesce(groupYear, '') || coalesce(groupMonth, '') || coalesce(groupDay, ''),
+        '2, 3, 4, 1')
+        USING FromDate, ToDate, coalesce(CallStatusFlag, 0), coalesce(LODFlag, 0), coalesce(RatingLevel, 0), coalesce(CallDirection, 0),
+              coalesce(CallAnswered, 0), coalesce(BookMarkFlag, 0);
+END
+$$;
+
+-- As sp_GetReport, per hour of the day as well.
+CREATE FUNCTION sp_GetHourlyReport(selectKey text, selectYear text, selectMonth text, selectDay text, FromDate text, ToDate text, TimeRange text,
+                                   Duration text, groupKey text, groupYear text, groupMonth text, groupDay text, OptionSTR text,
+                                   CallStatusFlag integer DEFAULT 0, LODFlag integer DEFAULT 0, RatingLevel integer DEFAULT 0,
+                                   CallDirection integer DEFAULT 0, CallAnswered integer DEFAULT 0, BookMarkFlag integer DEFAULT 0)
+RETURNS TABLE ("Key" text, "Year" integer, "Month" integer, "Day" integer, "CallHour" integer, "Count" bigint, "Total" bigint, "Avg" bigint)
+LANGUAGE plpgsql AS $$
+BEGIN
+    RETURN QUERY EXECUTE ReportQuery(
+        '(' || selectKey || ')::text, CAST(' || selectYear || ' AS integer), CAST(' || selectMonth || ' AS integer), CAST(' || selectDay
+            || ' AS integer), CAST(SUBSTRING(CI.StartTime, 9, 2) AS integer), count(*), sum(CI.Duration)::bigint, (sum(CI.Duration) / count(*))::bigint',
+        TimeRange, Duration, OptionSTR,
+        regexp_replace(coalesce(groupKey, '') || coalesce(groupYear, '') || coalesce(groupMonth, '') || coalesce(groupDay, ''), ',\s*$', '')
+            || ', SUBSTRING(CI.StartTime, 9, 2)',
+        '2, 3, 4, 5, 1')
+        USING FromDate, ToDate, coalesce(CallStatusFlag, 0), coalesce(LODFlag, 0), coalesce(RatingLevel, 0), coalesce(CallDirection, 0),
+              coalesce(CallAnswered, 0), coalesce(BookMarkFlag, 0);
+END
+$$;
+
+-- The calls behind a report, one a row, with the report's key and day.
+CREATE FUNCTION sp_GetDetailReport(selectKey text, selectDay text, FromDate text, ToDate text, TimeRange text, Duration text, OptionSTR text,
+                                   CallStatusFlag integer DEFAULT 0, LODFlag integer DEFAULT 0, RatingLevel integer DEFAULT 0,
+                                   CallDirection integer DEFAULT 0, CallAnswered integer DEFAULT 0, BookMarkFlag integer DEFAULT 0)
+RETURNS TABLE ("Key" text, "CallID" text, "UserName" text, "GroupName" text, "ChannelName" text, "Ext" text, "StartTime" text,
+               "Duration" bigint, "Day" integer)
+LANGUAGE plpgsql AS $$
+BEGIN
+    RETURN QUERY EXECUTE ReportQuery(
+        '(' || selectKey || ')::text, CI.CallID, A.UserName, G.GroupName, EI.ExtName, CI.Ext, CI.StartTime, CI.Duration::bigint, CAST('
+            || selectDay || ' AS integer)',
+        TimeRange, Duration, OptionSTR, '', 'CI.StartTime, CI.CallID')
+        USING FromDate, ToDate, coalesce(CallStatusFlag, 0), coalesce(LODFlag, 0), coalesce(RatingLevel, 0), coalesce(CallDirection, 0),
+              coalesce(CallAnswered, 0), coalesce(BookMarkFlag, 0);
+END
+$$;
+
+-- The custom report's call details.
+CREATE FUNCTION sp_CustomReports(FromDate text, ToDate text, TimeRange text, Duration text, OptionSTR text)
+RETURNS TABLE ("GroupName" text, "UserName" text, "Duration" text, "Ext" text, "FileName" text, "StartTime" text, "Time" text,
+               "CALL_COMMENT" text, "ExtName" text, "Called" text, "CallTag" text, "ROD_CustName" text, "ROD_CustNum" text,
+               "ROD_CustInfo2" text, "ROD_CustInfo3" text, "ROD_CustInfo4" text, "ANI_NAME" text, "ANI_PH" text, "ANI_DETAILS" text,
+               "Bookmarks" text)
+LANGUAGE plpgsql AS $$
+BEGIN
+    RETURN QUERY EXECUTE ReportQuery(
+        'G.GroupName, dbo.fn_HideDefUser(A.UserName), dbo.fn_IntToTimeFix(CI.Duration / 1000), CI.Ext, CI.FileName, LEFT(CI.StartTime, 8),'
+            || ' RIGHT(CI.StartTime, 6), CI.CALL_COMMENT, EI.ExtName, CI.CalledID,'
+            || ' concat_ws(''/'', nullif(CI.Tag1, ''''), nullif(CI.Tag2, ''''), nullif(CI.Tag3, ''''), nullif(CI.Tag4, '''')),'
+            || ' CI.CustName, CI.CustNum, CI.CustInfo2, CI.CustInfo3, CI.CustInfo4, CI.ANI_NAME, CI.ANI_PH, CI.ANI_DETAILS, dbo.BOOKMARKSFUNC(CI.CallID)',
+        TimeRange, Duration, OptionSTR, '', 'CI.StartTime, CI.CallID')
+        USING FromDate, ToDate, 0, 0, 0, 0, 0, 0;
+END
+$$;
+
+-- One row per answered question of the completed evaluations that match: the question's obtained
+-- score and its best score. Empty dates and 0 for the form or scores leave that filter out;
+-- EvaluationType 1 keeps the shared evaluations, 2 the others; an Evaluator other than 0 keeps the
+-- evaluations of that agent's calls. optionSTR is SQL on CI joined to the query.
+CREATE FUNCTION sp_GetEvalReport(BUF_Name text, s_Date text, e_Date text, EvaluationType text, SurveyFormId integer, MinScore integer,
+                                 MaxScore integer, Evaluator text, optionSTR text)
+RETURNS TABLE ("UserNameIDX" text, "GroupNameIDX" text, "ExtIDX" text, "ExtNameIDX" text, "EVALUATORNAMEIDX" text, "EVALUATIONIDX" integer,
+               "EEndDayIDX" date, "IsSharedIDX" boolean, "QScoreIDX" integer, "QOScoreIDX" integer, "QIDIDX" integer, "QuestionIDX" text)
+LANGUAGE plpgsql AS $$
+BEGIN
+    RETURN QUERY EXECUTE 'SELECT CI.UserNameIDX, CI.GroupNameIDX, CI.ExtIDX, CI.ExtNameIDX, CI.EVALUATORNAMEIDX, CI.EVALUATIONIDX, CI.EEndDayIDX,'
+        || ' CI.IsSharedIDX, coalesce(o.OptionRating, 0), (SELECT coalesce(max(b.OptionRating), 0) FROM SurveyOptions b WHERE b.QuestionID = q.QuestionID),'
+        || ' q.QuestionID, q.Question'
+        || ' FROM EvalRows CI JOIN EvaluationAnswers a ON a.EvalID = CI.EVALUATIONIDX JOIN SurveyQuestions q ON q.QuestionID = a.QuestionID'
+        || ' LEFT JOIN SurveyOptions o ON o.QuestionID = a.QuestionID AND o.OptionID::text = a.Answer'
+        || ' WHERE CI.Status = 1 AND ($1 IS NULL OR CI.EEndDayIDX >= $1) AND ($2 IS NULL OR CI.EEndDayIDX <= $2)'
+        || ' AND ($3 = 0 OR CI.SURVEYIDX = $3) AND ($4 = 0 AND $5 = 0 OR CI.OSCORECOUNTIDX BETWEEN $4 AND $5)'
+        || ' AND ($6 NOT IN (''1'', ''2'') OR CI.IsSharedIDX = ($6 = ''1'')) AND ($7 = 0 OR CI.UserNum = $7) '
+        || coalesce(optionSTR, '') || ' ORDER BY CI.EVALUATIONIDX, q.DisplayOrder, q.QuestionID'
+        USING to_date(nullif(s_Date, ''), 'YYYYMMDD'), to_date(nullif(e_Date, ''), 'YYYYMMDD'), SurveyFormId, MinScore, MaxScore,
+              coalesce(EvaluationType, ''), coalesce(nullif(Evaluator, ''), '0')::integer;
+END
 $$;

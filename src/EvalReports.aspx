@@ -28,6 +28,12 @@
         <asp:ListItem Value="3">This week</asp:ListItem>
         <asp:ListItem Value="4">This month</asp:ListItem>
     </asp:DropDownList>
+    <select id="qaForms"><option value="0">All QA forms</option></select>
+    <select id="evaluationTypes">
+        <option value="0">All evaluations</option>
+        <option value="1">Shared</option>
+        <option value="2">Not shared</option>
+    </select>
     <asp:TextBox ID="txtDateStart" runat="server" />
     <asp:TextBox ID="txtDateEnd" runat="server" />
     <asp:TextBox ID="MinScore" runat="server" />
@@ -38,4 +44,23 @@
     <div id="divExcel" runat="server">
         <rsweb:ReportViewer ID="IDGridReportViewer" runat="server" />
     </div>
+    <script>
+        // Fills the QA form list with the user's forms and copies the chosen form and evaluation type
+        // into the hidden fields that btnView reads.
+        (function () {
+            var forms = document.getElementById("qaForms"), types = document.getElementById("evaluationTypes");
+            var field = function (id) { return document.querySelector("[id$='_" + id + "']"); };
+            forms.onchange = function () {
+                field("selectedForm").value = forms.value;
+                field("txtQAForm").value = forms.value === "0" ? "" : forms.options[forms.selectedIndex].text;
+            };
+            types.onchange = function () { field("EvaluationType").value = types.value; };
+            types.onchange();
+            fetch("Functions.aspx/GetSurveyListDropDownList", { method: "POST", headers: { "Content-Type": "application/json" }, body: "{}" })
+                .then(function (answer) { return answer.json(); })
+                .then(function (answer) {
+                    JSON.parse(answer.d).forEach(function (form) { forms.add(new Option(form.Title, form.SurveyID)); });
+                });
+        })();
+    </script>
 </asp:Content>

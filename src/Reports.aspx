@@ -167,4 +167,12 @@
         </asp:DropDownList>
         <asp:Button ID="btnViewCustomReport" runat="server" Text="View custom report" CausesValidation="false" OnClick="btnViewCustomReport_Click" />
     </div>
+    <script>
+        // Keeps the hidden fields that btnView reads in step with the report type, X axis and report data lists.
+        [["IDDReportType", "hdnRptType"], ["IDXAxis", "hdnRprtID"], ["IDReportBasedOn", "hdnYAxisID"]].forEach(function (pair) {
+            var list = document.querySelector("[id$='_" + pair[0] + "']"), field = document.querySelector("[id$='_" + pair[1] + "']");
+            list.onchange = function () { field.value = list.value; };
+            list.onchange();
+        });
+    </script>
 </asp:Content>

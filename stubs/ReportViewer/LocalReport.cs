@@ -91,10 +91,18 @@ namespace Microsoft.Reporting.WebForms
                 html.Append("</tr>");
                 if (subreport == null) continue;
                 var args = new SubreportProcessingEventArgs(properties.Select(p => new ReportParameter("p" + p.Name, Format(p.GetValue(item, null)))));
-                subreport(this, args);
                 html.Append("<tr class=\"subreport\"><td colspan=\"").Append(properties.Length).Append("\">");
-                foreach (var detail in args.DataSources)
-                    AppendTable(html, detail, null);
+                try
+                {
+                    subreport(this, args);
+                    foreach (var detail in args.DataSources)
+                        AppendTable(html, detail, null);
+                }
+                catch (Exception)
+                {
+                    // As the real viewer does, a failing subreport shows a message in its place.
+                    html.Append("Error: Subreport could not be shown.");
+                }
                 html.Append("</td></tr>");
             }
             html.Append("</table>");
