@@ -175,6 +175,10 @@ namespace PelviNix
                     oMasterPassword.Value = strEncryptMasterPassword;
                 }
                 oConfiguration.Save(ConfigurationSaveMode.Modified, false);
+                // Saving Web.config through the configuration API does not restart the site on Mono,
+                // so the saved settings would not take effect: restart it, as a change of Web.config
+                // does, once this answer has gone out.
+                System.Threading.Tasks.Task.Delay(1000).ContinueWith(t => HttpRuntime.UnloadAppDomain());
 
             }
             catch (Exception ex)

@@ -154,6 +154,7 @@ public class CallTests
         var config = Path.Combine(Site.Root, "src", "Web.config");
         var original = File.ReadAllText(config);
         File.WriteAllText(config, original.Replace("key=\"isDebugLogEnabled\" value=\"info\"", "key=\"isDebugLogEnabled\" value=\"off\""));
+        await Site.SettledAsync();
         try
         {
             var silent = "played " + Guid.NewGuid().ToString("N");
@@ -164,6 +165,7 @@ public class CallTests
         finally
         {
             File.WriteAllText(config, original);
+            await Site.SettledAsync();
         }
     }
 

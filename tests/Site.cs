@@ -86,6 +86,25 @@ public sealed class Site : IDisposable
 
     public static string DecryptedSetting(string key) => Cryptography.Decrypt(Setting(key));
 
+    /// <summary>
+    /// Waits until the site has restarted after a change of its Web.config and keeps a session again.
+    /// </summary>
+    public static async Task SettledAsync()
+    {
+        await Task.Delay(2000);
+        for (var attempt = 0; attempt < 30; attempt++)
+        {
+            using var site = new Site();
+            await site.SignInAsSuperAdminAsync();
+            if ((await site.Client.GetAsync("Configurations.aspx")).StatusCode == HttpStatusCode.OK)
+            {
+                await Task.Delay(1000);
+                if ((await site.Client.GetAsync("Configurations.aspx")).StatusCode == HttpStatusCode.OK) return;
+            }
+            await Task.Delay(1000);
+        }
+    }
+
     public static string Location(HttpResponseMessage response) => response.Headers.Location?.OriginalString;
 
     private static string FindRoot()

@@ -1,0 +1,116 @@
+using System.Net;
+using System.Text.RegularExpressions;
+using PelviNix.Layers.SiteCode;
+
+namespace PelviNix.Tests;
+
+/// <summary>
+/// The super admin's settings and logs pages. The tests leave Web.config as they found it.
+/// </summary>
+public class SuperAdminTests
+{
+    private const string Field = "ctl00$MainContent$";
+
+    private static async Task<Site> SuperAdminAsync()
+    {
+        var site = new Site();
+        await site.SignInAsSuperAdminAsync();
+        return site;
+    }
+
+    private static async Task<string> SaveSettingsAsync(Site site, string dbPassword, string pageCount)
+    {
+        var page = await site.GetStringAsync("Configurations.aspx");
+        var answer = await site.PostBackAsync("Configurations.aspx", page, (Field + "ddlDebugLog", "off"), (Field + "ddlpages", "5"),
+            (Field + "txtPageCount", pageCount), (Field + "txtServerName", Site.Setting("DataSource")), (Field + "txtDBName", Site.Setting("DBName")),
+            (Field + "txtDBUser", Site.Setting("DBUser")), (Field + "txtDBPassword", dbPassword), (Field + "txtMasterDBUser", Site.SuperAdmin),
+            (Field + "txtMasterDBPassword", Site.SuperAdminPassword), (Field + "btnSubmit", "Save"));
+        return await answer.Content.ReadAsStringAsync();
+    }
+
+    private static async Task WithWebConfigRestoredAsync(Func<Task> test)
+    {
+        var config = Path.Combine(Site.Root, "src", "Web.config");
+        var original = File.ReadAllText(config);
+        try
+        {
+            await test();
+        }
+        finally
+        {
+            File.WriteAllText(config, original);
+            await Site.SettledAsync();
+        }
+    }
+
+    [Fact]
+    public async Task SavingWorkingSettings_WritesThemToWebConfig_AndTheSiteRunsWithThem()
+    {
+        await WithWebConfigRestoredAsync(async () =>
+        {
+            using (var site = await SuperAdminAsync())
+                Assert.Contains("Changes has been saved successfully !", await SaveSettingsAsync(site, Site.DecryptedSetting("DBPassword"), "7"));
+            await Site.SettledAsync();
+            Assert.Equal(("7", "5", "off"), (Site.Setting("PageCount"), Site.Setting("Pages"), Site.Setting("isDebugLogEnabled")));
+            Assert.Equal(Cryptography.Encrypt(Site.SuperAdmin), Site.Setting("MasterDBUser"));
+            Assert.Equal(Cryptography.Encrypt(Site.SuperAdminPassword), Site.Setting("MastyerDBPassword"));
+
+            using var user = new TestUser();
+            using var userSite = new Site();
+            await userSite.SignInAsync(user.Name, user.Password);
+            Assert.Matches("txtRowCount\" value=\"7\"", await userSite.GetStringAsync("Search.aspx"));
+            Assert.Equal("", await userSite.CallAsync("SaveCallLog", new { stringData = "not logged" }));
+        });
+    }
+
+    [Fact]
+    public async Task SavingARefusedDatabasePassword_SaysSo_AndKeepsTheDatabaseSettings()
+    {
+        await WithWebConfigRestoredAsync(async () =>
+        {
+            var password = Site.Setting("DBPassword");
+            using var site = await SuperAdminAsync();
+            Assert.Contains("Database Server Configurations are invalid, please try with correct Configurations", await SaveSettingsAsync(site, "wrong", "20"));
+            Assert.Equal(password, Site.Setting("DBPassword"));
+        });
+    }
+
+    [Fact]
+    public async Task Logs_AreListedViewedSelectedAndDeleted()
+    {
+        var logs = Path.Combine(Site.Root, "src", "Logs");
+        var names = Enumerable.Range(1, 3).Select(i => $"TestLog{i}_{Guid.NewGuid():N}").ToArray();
+        foreach (var name in names)
+            File.WriteAllLines(Path.Combine(logs, name + ".txt"), new[] { Cryptography.Encrypt("first line of " + name), Cryptography.Encrypt("second line") });
+        try
+        {
+            using var site = await SuperAdminAsync();
+            var page = await site.GetStringAsync("Logs.aspx");
+            string Row(string html, string name) => Regex.Match(html, $"__doPostBack\\(&#39;([^&]+)\\$lnkDownLoadFile&#39;,&#39;&#39;\\)\">{name}</a>").Groups[1].Value;
+            Assert.All(names, name => Assert.NotEmpty(Row(page, name)));
+
+            var viewed = await (await site.PostBackAsync("Logs.aspx", page, ("__EVENTTARGET", Row(page, names[0]) + "$lnkDownLoadFile"))).Content.ReadAsStringAsync();
+            Assert.Contains($"first line of {names[0]}<br>second line<br>", viewed);
+
+            var deleted = await (await site.PostBackAsync("Logs.aspx", viewed, ("__EVENTTARGET", Row(viewed, names[0]) + "$lnkDelete"))).Content.ReadAsStringAsync();
+            Assert.Contains("Deleted SuccessFully !!!", deleted);
+            Assert.Empty(Row(deleted, names[0]));
+            Assert.False(File.Exists(Path.Combine(logs, names[0] + ".txt")));
+
+            var header = Regex.Match(deleted, "name=\"([^\"]+\\$chkSelectAll)\"").Groups[1].Value;
+            var all = await (await site.PostBackAsync("Logs.aspx", deleted, ("__EVENTTARGET", header), (header, "on"))).Content.ReadAsStringAsync();
+            Assert.Equal(Regex.Matches(all, "\\$CheckBox1\"").Count, Regex.Matches(all, "\\$CheckBox1\" checked=\"checked\"").Count);
+
+            var ticked = names.Skip(1).Select(name => (Row(all, name) + "$CheckBox1", "on")).Append((header, "on")).ToList();
+            ticked.Add(("__EVENTTARGET", Regex.Match(all, "__doPostBack\\(&#39;([^&]+\\$lnkDeleteAll)&#39;").Groups[1].Value));
+            var emptied = await (await site.PostBackAsync("Logs.aspx", all, ticked.ToArray())).Content.ReadAsStringAsync();
+            Assert.Contains("Deleted SuccessFully !!!", emptied);
+            Assert.All(names, name => Assert.False(File.Exists(Path.Combine(logs, name + ".txt"))));
+            Assert.NotEmpty(Directory.GetFiles(logs));
+        }
+        finally
+        {
+            foreach (var name in names) File.Delete(Path.Combine(logs, name + ".txt"));
+        }
+    }
+}
