@@ -37,9 +37,16 @@ public sealed class TdsWriter
 
     private static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
     private readonly MemoryStream _buffer = new MemoryStream();
+    private readonly BinaryWriter _writer;
+
+    public TdsWriter()
+    {
+        _writer = new BinaryWriter(_buffer);
+    }
 
     public byte[] ToArray()
     {
+        _writer.Flush();
         return _buffer.ToArray();
     }
 
@@ -65,25 +72,19 @@ public sealed class TdsWriter
 
     private TdsWriter UInt16(int value)
     {
-        Span<byte> bytes = stackalloc byte[2];
-        BinaryPrimitives.WriteUInt16LittleEndian(bytes, (ushort)value);
-        _buffer.Write(bytes);
+        _writer.Write((ushort)value);
         return this;
     }
 
     private TdsWriter Int32(int value)
     {
-        Span<byte> bytes = stackalloc byte[4];
-        BinaryPrimitives.WriteInt32LittleEndian(bytes, value);
-        _buffer.Write(bytes);
+        _writer.Write(value);
         return this;
     }
 
     private TdsWriter Int64(long value)
     {
-        Span<byte> bytes = stackalloc byte[8];
-        BinaryPrimitives.WriteInt64LittleEndian(bytes, value);
-        _buffer.Write(bytes);
+        _writer.Write(value);
         return this;
     }
 
