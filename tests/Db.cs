@@ -98,5 +98,7 @@ public sealed class TestUser : IDisposable
         Db.Scalar("DELETE FROM CallInfo WHERE UserNum = $1 OR GroupNum = $2", UserNum, GroupNum == 1 ? -1 : GroupNum);
         Db.Scalar("DELETE FROM Users WHERE UserNum = $1 OR GroupNum = $2", UserNum, GroupNum == 1 ? -1 : GroupNum);
         Db.Scalar("DELETE FROM Groups WHERE GroupNum = $1 AND GroupNum <> 1", GroupNum);
+        Db.Scalar("DELETE FROM ExtInfo WHERE Ext = $1", Ext);
+        Db.Scalar($"DROP TABLE IF EXISTS \"tbl_AStmp_{Name}{UserNum}{DateTime.Now:yyyyMMdd}\"");
     }
 }
