@@ -17,7 +17,7 @@ stop() {
 
 if [ "${1:-}" = stop ]; then stop; exit 0; fi
 
-packages="mono-devel mono-csharp-shell mono-fastcgi-server4 nginx-light postgresql"
+packages="curl mono-devel mono-csharp-shell mono-fastcgi-server4 nginx-light postgresql"
 if ! dpkg -s $packages >/dev/null 2>&1; then
     apt-get update -qq
     apt-get install -y -qq $packages >/dev/null
@@ -53,6 +53,10 @@ fi
 sqlport=$(setting DataSource | sed -n 's/.*,//p')
 setsid dotnet "$run/sqlserver/SqlServer.dll" --port "${sqlport:-1433}" --postgres "Host=127.0.0.1;Port=$pgport" > "$run/sqlserver.log" 2>&1 < /dev/null &
 echo $! > "$run/sqlserver.pid"
+for _ in $(seq 30); do
+    if (exec 3<> "/dev/tcp/127.0.0.1/${sqlport:-1433}") 2>/dev/null; then break; fi
+    sleep 1
+done
 
 cat > "$run/nginx.conf" <<CONF
 daemon on;
