@@ -26,13 +26,6 @@ public class CallTests
         (Regex.Matches(json, @"cell:\[ '[^']*', '\d+', '\d*', '\d*', '\d*', '([^']*)'").Select(m => m.Groups[1].Value).ToArray(),
          int.Parse(Regex.Match(json, @"records: '(\d+)'").Groups[1].Value));
 
-    private static async Task<Site> SignedInAsync(TestUser user)
-    {
-        var site = new Site();
-        await site.SignInAsync(user.Name, user.Password);
-        return site;
-    }
-
     [Fact]
     public async Task GetProducts_ReturnsOnlyTheMatchingCalls()
     {
@@ -42,7 +35,7 @@ public class CallTests
         var late = user.AddCall("b", "20260615140000", 200000, ani: "5552222", statusFlag: 1);
         var outside = user.AddCall("c", "20251231230000", 30000);
         var byOther = user.AddCall("d", "20260401100000", 30000, userNum: other.UserNum);
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
 
         var all = Grid(await site.CallAsync("GetProducts", Search()));
         Assert.Equal(new[] { early, byOther, late }, all.Calls);
@@ -60,7 +53,7 @@ public class CallTests
     {
         using var user = new TestUser(ownGroup: true);
         var calls = Enumerable.Range(1, 5).Select(i => user.AddCall("p" + i, $"2026020{i}120000", 1000 * i)).ToArray();
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         var first = Grid(await site.CallAsync("GetProducts", Search(rows: 2, sidx: "CallDurationIDX", sord: "desc")));
         Assert.Equal(new[] { calls[4], calls[3] }, first.Calls);
         Assert.Equal(5, first.Records);
@@ -74,7 +67,7 @@ public class CallTests
     public async Task GetProducts_WithNoMatch_AnswersAsTheGivenCodeDoes()
     {
         using var user = new TestUser(ownGroup: true);
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         var answer = await site.PostMethodAsync("GetProducts", Search());
         Assert.Equal(HttpStatusCode.Found, answer.StatusCode);
         Assert.EndsWith("/Default.aspx", Site.Location(answer));
@@ -85,7 +78,7 @@ public class CallTests
     {
         using var user = new TestUser(ownGroup: true);
         var call = user.AddCall("e", "20260301093000", 30000);
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         const string failed = "error occured during Updation,Please try again";
         var edits = new (string Method, Func<string, object> Arguments, string Success)[]
         {
@@ -111,7 +104,7 @@ public class CallTests
     {
         using var user = new TestUser(ownGroup: true);
         var calls = Enumerable.Range(1, 3).Select(i => user.AddCall("x" + i, $"2026030{i}120000", 1000)).ToArray();
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         Assert.Equal("2", await site.CallAsync("DelCallList", new { CallIDs = calls[0] + "," + calls[2] }));
         Assert.Equal(new[] { calls[1] }, Grid(await site.CallAsync("GetProducts", Search())).Calls);
     }
@@ -121,7 +114,7 @@ public class CallTests
     {
         using var user = new TestUser(ownGroup: true);
         var call = user.AddCall("k", "20260301093000", 30000);
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         Assert.Equal("BookMark Saved suucessfully", await site.CallAsync("SaveBooksMarks", new { GridPlayIdx = call, lPlayPos = "12", bstrBookMark = "greeting", lSaveType = "0" }));
         var saved = await site.CallAsync("GetBooksMarkBYCallID", new { GridPlayIdx = call });
         Assert.Contains("<Value ID=\"BookMarkPos\">12</Value><Value ID=\"BookMakrText\">greeting</Value>", saved);
@@ -137,7 +130,7 @@ public class CallTests
     {
         using var user = new TestUser(ownGroup: true);
         var call = user.AddCall("m", "20260301093000", 30000);
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         await site.CallAsync("ManageComments", new { Comments = "needs a follow-up", CallID = call });
         Assert.Contains("needs a follow-up</textarea>", await site.GetStringAsync("manageComments.aspx?" + call));
     }
@@ -147,7 +140,7 @@ public class CallTests
     {
         using var user = new TestUser();
         var message = "played " + Guid.NewGuid().ToString("N");
-        using (var site = await SignedInAsync(user))
+        using (var site = await Site.SignedInAsync(user))
             Assert.Equal("Success", await site.CallAsync("SaveCallLog", new { stringData = message }));
         Assert.Contains(SignInTests.LogLines("InfoLog"), l => l.EndsWith($"[Info] {message} [User: {user.Name}]"));
 
@@ -158,7 +151,7 @@ public class CallTests
         try
         {
             var silent = "played " + Guid.NewGuid().ToString("N");
-            using var site = await SignedInAsync(user);
+            using var site = await Site.SignedInAsync(user);
             Assert.Equal("", await site.CallAsync("SaveCallLog", new { stringData = silent }));
             Assert.DoesNotContain(SignInTests.LogLines("InfoLog"), l => l.Contains(silent));
         }
@@ -179,7 +172,7 @@ public class CallTests
                   user.UserNum, user.Ext, user.UserNum, user.GroupNum, outsider.UserNum, outsider.UserNum);
         try
         {
-            using var site = await SignedInAsync(user);
+            using var site = await Site.SignedInAsync(user);
             Assert.Equal($"{user.UserNum},{user.Name},{user.GroupNum},{user.Ext},10.1.1.1,,1,0,5,6", await site.CallAsync("GetMonitoringSignin", new { }));
             var channels = await site.CallAsync("GetMonitoringChannels", new { OptionSTR = $" AND (CI.GroupNum IN ({user.GroupNum}))" });
             Assert.Contains($"\"ChannelID\":{user.UserNum},", channels);
@@ -196,7 +189,7 @@ public class CallTests
     public async Task UserTree_CarriesTheNodeValues_ThatOnTreeClickReads()
     {
         using var user = new TestUser(ownGroup: true);
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         var page = await site.GetStringAsync("Search.aspx");
         Assert.Contains("<script src=\"Scripts/UserTree.js\"></script>", page);
         Assert.Contains("onclick=\"OnTreeClick(event)\"", page);

@@ -9,13 +9,6 @@ namespace PelviNix.Tests;
 /// </summary>
 public class EvaluationTests
 {
-    private static async Task<Site> SignedInAsync(TestUser user)
-    {
-        var site = new Site();
-        await site.SignInAsync(user.Name, user.Password);
-        return site;
-    }
-
     private static async Task<int> NewFormAsync(Site site, string title) =>
         int.Parse(await site.CallAsync("SaveEvaluationForm", new { txtCompaign = title, StartDate = "2026-01-01", EndDate = "2026-12-31", chkActiveAfterDate = "0", isShared = "1", surveyID = "0" }));
 
@@ -48,7 +41,7 @@ public class EvaluationTests
     public async Task EvaluationScreens_Open_WithThePageSizeAndTheTree()
     {
         using var user = new TestUser();
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         foreach (var screen in new[] { "CampaignList", "Campaign", "Evaluation", "Evalcompleted" })
         {
             var page = await site.GetStringAsync(screen + ".aspx");
@@ -61,7 +54,7 @@ public class EvaluationTests
     public async Task QaForm_QuestionsAreSavedUpdatedAndDeleted()
     {
         using var user = new TestUser();
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         var form = await NewFormAsync(site, "Courtesy");
         var greeting = await NewQuestionAsync(site, form, "Greeting?", new[] { "Good", "Poor" }, new[] { "5", "1" }, order: 2);
         var closing = await NewQuestionAsync(site, form, "Closing?", new[] { "Yes", "No" }, new[] { "3", "0" }, order: 1);
@@ -83,7 +76,7 @@ public class EvaluationTests
     {
         using var user = new TestUser();
         using var agent = new TestUser(userType: 0);
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         var forms = new List<int>();
         for (var i = 1; i <= 3; i++) forms.Add(await NewFormAsync(site, "Form " + i));
         await NewQuestionAsync(site, forms[2], "Greeting?", new[] { "Good", "Poor" }, new[] { "5", "2" });
@@ -100,7 +93,7 @@ public class EvaluationTests
 
         var all = Json(await site.CallAsync("GetSurveyListDropDownList", new { })).Select(f => f.GetProperty("SurveyID").GetInt32()).ToList();
         Assert.Contains(forms[1], all);
-        using var agentSite = await SignedInAsync(agent);
+        using var agentSite = await Site.SignedInAsync(agent);
         var own = await NewFormAsync(agentSite, "Agent form");
         Assert.Equal(new[] { own }, Json(await agentSite.CallAsync("GetSurveyListDropDownList", new { })).Select(f => f.GetProperty("SurveyID").GetInt32()));
     }
@@ -110,7 +103,7 @@ public class EvaluationTests
     {
         using var user = new TestUser(ownGroup: true);
         var call = user.AddCall("v", "20260301093000", 30000);
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         var form = await NewFormAsync(site, "Evaluated");
         var q1 = await NewQuestionAsync(site, form, "Greeting?", new[] { "Good", "Poor" }, new[] { "5", "1" });
         var q2 = await NewQuestionAsync(site, form, "Closing?", new[] { "Yes", "No" }, new[] { "5", "0" }, order: 2);
@@ -151,7 +144,7 @@ public class EvaluationTests
         using var agent = new TestUser();
         var own = user.AddCall("f1", "20260301093000", 30000);
         var agents = user.AddCall("f2", "20260302093000", 30000, userNum: agent.UserNum);
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         var form = await NewFormAsync(site, "Filtered");
         var other = await NewFormAsync(site, "Other");
         var q = await NewQuestionAsync(site, form, "Greeting?", new[] { "Good", "Poor" }, new[] { "5", "1" });

@@ -11,13 +11,6 @@ public class ReportTests
 {
     private const string Field = "ctl00$MainContent$";
 
-    private static async Task<Site> SignedInAsync(TestUser user)
-    {
-        var site = new Site();
-        await site.SignInAsync(user.Name, user.Password);
-        return site;
-    }
-
     /// <summary>
     /// The fields of a call report view: table report by total per day, in March 2026, of the user's
     /// group, with the given changes.
@@ -69,7 +62,7 @@ public class ReportTests
     public async Task TableReport_ByDay_CountsEachDay_AndFillsTheEmptyDays()
     {
         using var user = UserWithCalls();
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         var page = await ViewAsync(site, user);
         Assert.Contains("PelviNix.Reports.Excel.ZENDADORDayReportTotalCall.rdlc", page);
         Assert.Contains("<th>pFromDate</th><td>03-01-2026</td>", page);
@@ -84,7 +77,7 @@ public class ReportTests
     public async Task Reports_ForEachAxisGroupingAndType_HoldTheRightKeysAndCounts()
     {
         using var user = UserWithCalls();
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         var group = "group" + user.UserNum;
         var axes = new (string Axis, string Key, int Rows)[] { ("2", "3", 7), ("3", "3", 1), ("4", "2", 1), ("5", "9", 2) };
         foreach (var (axis, key, count) in axes)
@@ -118,7 +111,7 @@ public class ReportTests
     public async Task CallDetail_ShowsTheCallsUnderTheirReportRow()
     {
         using var user = UserWithCalls();
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         var page = await ViewAsync(site, user, ("hdnRptType", "1"), ("IDDReportType", "1"), ("IDChkViewCallDetail", "on"));
         var subreports = page.Split("<tr class=\"subreport\">").Skip(1).Select(s => s[..s.IndexOf("</table></td></tr>")]).ToArray();
         Assert.Equal(2, subreports.Length);
@@ -132,7 +125,7 @@ public class ReportTests
     public async Task Report_WithNoMatchingCall_ShowsTheMessage()
     {
         using var user = UserWithCalls();
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         var page = await ViewAsync(site, user, ("IDDateStart", "2025-01-01"), ("IDDateEnd", "2025-01-31"));
         Assert.Contains("No record found.", page);
         Assert.DoesNotContain("reportData", page);
@@ -143,7 +136,7 @@ public class ReportTests
     {
         using var user = UserWithCalls();
         Db.Scalar("UPDATE CallInfo SET CALL_COMMENT = 'refund asked' WHERE CallID = $1", user.UserNum + "r2");
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         var page = await site.GetStringAsync("Reports.aspx");
         var fields = View(user, ("btnView", null), ("btnViewCustomReport", "View custom report"), ("txtDateStartCR", "2026-03-01"),
             ("txtDateEndCR", "2026-03-05"), ("txtTimeStartCR", "00:00:00"), ("txtTimeEndCR", "00:00:00"), ("txtDurationStartCR", "00:00:00"),
@@ -160,7 +153,7 @@ public class ReportTests
     public async Task Export_WritesTheRenderedReportToTheNamedFile()
     {
         using var user = UserWithCalls();
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         var viewed = await ViewAsync(site, user);
         var answer = await (await site.PostBackAsync("Reports.aspx", viewed, View(user, ("btnView", null), ("btnEmail", "Export"), ("ddlEmailOptions", "pdf")))).Content.ReadAsStringAsync();
         var path = WebUtility.HtmlDecode(Regex.Match(answer, "hdSetEmailRprtPath\" value=\"([^\"]+)\"").Groups[1].Value);
@@ -179,7 +172,7 @@ public class ReportTests
         try
         {
             using var user = UserWithCalls();
-            using var site = await SignedInAsync(user);
+            using var site = await Site.SignedInAsync(user);
             var name = "template" + user.UserNum;
             var viewed = await ViewAsync(site, user, ("IDXAxis", "3"), ("hdnRprtID", "3"));
             var saved = await (await site.PostBackAsync("Reports.aspx", viewed, View(user, ("btnView", null), ("IDXAxis", "3"), ("hdnRprtID", "3"),
@@ -212,7 +205,7 @@ public class ReportTests
     public async Task EvaluationReport_ByAgentGroupAndScorer_ListsTheAnsweredQuestionsWithTheTotalScore()
     {
         using var user = UserWithCalls();
-        using var site = await SignedInAsync(user);
+        using var site = await Site.SignedInAsync(user);
         var form = int.Parse(await site.CallAsync("SaveEvaluationForm", new { txtCompaign = "Report form", StartDate = "2026-01-01", EndDate = "2026-12-31", chkActiveAfterDate = "0", isShared = "1", surveyID = "0" }));
         var questions = new List<int>();
         foreach (var (question, order) in new[] { ("Greeting?", "1"), ("Closing?", "2") })

@@ -74,6 +74,16 @@ public sealed class Site : IDisposable
         return json.RootElement.GetProperty("d").ToString();
     }
 
+    /// <summary>
+    /// A client signed in as the given user.
+    /// </summary>
+    public static async Task<Site> SignedInAsync(TestUser user)
+    {
+        var site = new Site();
+        await site.SignInAsync(user.Name, user.Password);
+        return site;
+    }
+
     public Task<HttpResponseMessage> SignInAsSuperAdminAsync(string password = SuperAdminPassword) =>
         SignInAsync(SuperAdmin, password, ("cbLoginasSuperAdmin", "on"));
 
