@@ -103,7 +103,8 @@ public sealed class TdsSession
         var data = reply.ToArray();
         var chunk = _packetSize - 8;
         byte packetId = 1;
-        for (var offset = 0; offset < data.Length || offset == 0; offset += chunk)
+        var offset = 0;
+        do
         {
             var size = Math.Min(chunk, data.Length - offset);
             var packet = new byte[size + 8];
@@ -113,8 +114,8 @@ public sealed class TdsSession
             packet[6] = packetId++;
             Array.Copy(data, offset, packet, 8, size);
             await _stream.WriteAsync(packet);
-            if (data.Length == 0) break;
-        }
+            offset += size;
+        } while (offset < data.Length);
         await _stream.FlushAsync();
     }
 
