@@ -133,8 +133,8 @@ CREATE TABLE Surveys (
     SurveyID serial PRIMARY KEY,
     UserNum integer NOT NULL,
     Title text NOT NULL,
-    StartDate date,
-    EndDate date,
+    StartDate date NOT NULL,
+    EndDate date NOT NULL,
     ActiveAfterDate integer NOT NULL DEFAULT 0,
     IsShared integer NOT NULL DEFAULT 0,
     IsPublished boolean NOT NULL DEFAULT false

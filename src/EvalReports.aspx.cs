@@ -217,6 +217,8 @@ namespace PelviNix
                 strServerUserNum = oUserProperties.UserNum;
             }
 
+            Layers.BLL.EvalInfo.TotalScore = 0;
+            Layers.BLL.EvalInfo.EvalId = 0;
             var repModel = new Layers.DAL.CallInfoDAL().GetEvalReport(stDateStart, stDateEnd, Convert.ToInt32(qaFormId), EvaluationTypeValue,
                                                                       Convert.ToInt32(minscore),
                                                                       Convert.ToInt32(maxscore),
@@ -316,8 +318,6 @@ namespace PelviNix
                 }
 
                 SetReportParameters(Layers.BLL.EvalInfo.TotalScore);
-                Layers.BLL.EvalInfo.TotalScore = 0;
-                Layers.BLL.EvalInfo.EvalId = 0;
                 IDGridReportViewer.LocalReport.Refresh();
 
             }

@@ -72,6 +72,20 @@ public class EvaluationTests
     }
 
     [Fact]
+    public async Task QaForm_SavedWithoutDates_IsRefused_AndTheListKeepsWorking()
+    {
+        using var user = new TestUser();
+        using var site = await Site.SignedInAsync(user);
+        var form = await NewFormAsync(site, "Dated");
+        foreach (var id in new[] { "0", form.ToString() })
+            Assert.Equal("error occured during QA Evaluation insertion,Please try again",
+                await site.CallAsync("SaveEvaluationForm", new { txtCompaign = "Undated", StartDate = "", EndDate = "", chkActiveAfterDate = "0", isShared = "1", surveyID = id }));
+        var list = await site.CallAsync("GetSurveyList", new { page = 1, rows = 50, sidx = "idx", sord = "desc" });
+        Assert.Contains($"cell:[ '{form}', 'Dated',", list);
+        Assert.DoesNotContain("Undated", list);
+    }
+
+    [Fact]
     public async Task SurveyList_PagesTheForms_PublishesDeletesAndListsThoseTheUserMayUse()
     {
         using var user = new TestUser();

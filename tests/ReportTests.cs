@@ -201,11 +201,11 @@ public class ReportTests
         }
     }
 
-    [Fact]
-    public async Task EvaluationReport_ByAgentGroupAndScorer_ListsTheAnsweredQuestionsWithTheTotalScore()
+    /// <summary>
+    /// A shared form of two questions, and a completed evaluation of the user's first call that scores 4 and 1.
+    /// </summary>
+    private static async Task<int> EvaluatedFormAsync(Site site, TestUser user)
     {
-        using var user = UserWithCalls();
-        using var site = await Site.SignedInAsync(user);
         var form = int.Parse(await site.CallAsync("SaveEvaluationForm", new { txtCompaign = "Report form", StartDate = "2026-01-01", EndDate = "2026-12-31", chkActiveAfterDate = "0", isShared = "1", surveyID = "0" }));
         var questions = new List<int>();
         foreach (var (question, order) in new[] { ("Greeting?", "1"), ("Closing?", "2") })
@@ -214,7 +214,27 @@ public class ReportTests
         var eval = await site.CallAsync("AddCallToEvaluations", new { CallID = user.UserNum + "r1", surveyID = form.ToString(), IsShared = "1" });
         await site.CallAsync("SaveEvaluationAnswers", new { answers = new[] { options[0].ToString(), (options[1] + 1).ToString() }, questions = questions.Select(q => q.ToString()).ToArray(), evalIds = new[] { eval, eval }, delAnsEvalIds = new string[0] });
         await site.CallAsync("CompleteEvaluations", new { EvalCallIDs = new[] { eval } });
+        return form;
+    }
 
+    /// <summary>
+    /// Views an evaluation report of the form over 2026, or with empty dates.
+    /// </summary>
+    private static async Task<HttpResponseMessage> EvalViewAsync(Site site, TestUser user, int form, string type, string by, bool dates = true)
+    {
+        var page = await site.GetStringAsync("EvalReports.aspx");
+        return await site.PostBackAsync("EvalReports.aspx", page, (Field + "ReportType", type), (Field + "ReportBy", by),
+            (Field + "txtDateStart", dates ? "2026-01-01" : ""), (Field + "txtDateEnd", dates ? "2026-12-31" : ""), (Field + "selectedForm", form.ToString()),
+            (Field + "txtQAForm", "Report form"), (Field + "EvaluationType", "0"), (Field + "OptionString", $"AND (CI.GroupNum IN ({user.GroupNum}))"),
+            (Field + "btnView", "View"));
+    }
+
+    [Fact]
+    public async Task EvaluationReport_ByAgentGroupAndScorer_ListsTheAnsweredQuestionsWithTheTotalScore()
+    {
+        using var user = UserWithCalls();
+        using var site = await Site.SignedInAsync(user);
+        var form = await EvaluatedFormAsync(site, user);
         var reports = new Dictionary<(string, string), string>
         {
             [("1", "1")] = "Eval.ZENDADOREvalReportByAgent", [("1", "2")] = "Eval.ZENDADOREvalReportByGroup", [("1", "3")] = "Eval.ZENDADOREvalReportByScorer",
@@ -222,11 +242,7 @@ public class ReportTests
         };
         foreach (var ((type, by), report) in reports)
         {
-            var page = await site.GetStringAsync("EvalReports.aspx");
-            var answer = await (await site.PostBackAsync("EvalReports.aspx", page, (Field + "ReportType", type), (Field + "ReportBy", by),
-                (Field + "txtDateStart", "2026-01-01"), (Field + "txtDateEnd", "2026-12-31"), (Field + "selectedForm", form.ToString()),
-                (Field + "txtQAForm", "Report form"), (Field + "EvaluationType", "0"), (Field + "OptionString", $"AND (CI.GroupNum IN ({user.GroupNum}))"),
-                (Field + "btnView", "View"))).Content.ReadAsStringAsync();
+            var answer = await (await EvalViewAsync(site, user, form, type, by)).Content.ReadAsStringAsync();
             Assert.Contains($"PelviNix.Reports.{report}.rdlc", answer);
             Assert.Contains("<th>paramTotalScore</th><td>[Score: 5]</td>", answer);
             Assert.Contains("<th>pFormName</th><td>Report form</td>", answer);
@@ -237,5 +253,38 @@ public class ReportTests
             (Field + "txtDateStart", "2026-01-01"), (Field + "txtDateEnd", "2026-12-31"), (Field + "selectedForm", form.ToString()),
             (Field + "MinScore", "9"), (Field + "MaxScore", "10"), (Field + "EvaluationType", "0"), (Field + "btnView", "View"))).Content.ReadAsStringAsync();
         Assert.Contains("No record found.", empty);
+    }
+
+    [Fact]
+    public async Task EvaluationReport_AfterAFailedView_ShowsOnlyItsOwnScore()
+    {
+        using var user = UserWithCalls();
+        using var site = await Site.SignedInAsync(user);
+        var form = await EvaluatedFormAsync(site, user);
+        var failed = await EvalViewAsync(site, user, form, "1", "1", dates: false);
+        Assert.EndsWith("Default.aspx", Site.Location(failed));
+        var answer = await (await EvalViewAsync(site, user, form, "1", "1")).Content.ReadAsStringAsync();
+        Assert.Contains("<th>paramTotalScore</th><td>[Score: 5]</td>", answer);
+    }
+
+    [Fact]
+    public async Task ReportPages_OpenedAfresh_ShowNoEarlierReport()
+    {
+        using var user = UserWithCalls();
+        using var site = await Site.SignedInAsync(user);
+        await ViewAsync(site, user);
+        foreach (var screen in new[] { "EvalReports.aspx", "Reports.aspx" })
+            Assert.DoesNotContain("ZENDADORDayReportTotalCall.rdlc", await site.GetStringAsync(screen));
+    }
+
+    [Fact]
+    public async Task TableReport_WithCallDetailTicked_ShowsItsRowsAndNoSubreport()
+    {
+        using var user = UserWithCalls();
+        using var site = await Site.SignedInAsync(user);
+        var page = await ViewAsync(site, user, ("IDChkViewCallDetail", "on"));
+        Assert.Equal(5, Rows(page).Count);
+        Assert.DoesNotContain("subreport", page);
+        Assert.DoesNotContain("Error: Subreport could not be shown.", page);
     }
 }

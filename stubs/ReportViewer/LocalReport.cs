@@ -65,8 +65,16 @@ namespace Microsoft.Reporting.WebForms
                 html.Append("<tr><th>").Append(Encode(parameter.Name)).Append("</th><td>").Append(Encode(string.Join(", ", parameter.Values))).Append("</td></tr>");
             html.Append("</table>");
             for (int i = 0; i < DataSources.Count; i++)
-                AppendTable(html, DataSources[i], i == 0 ? SubreportProcessing : null);
+                AppendTable(html, DataSources[i], i == 0 && DisplaysDetails ? SubreportProcessing : null);
             return html.Append("</div>").ToString();
+        }
+
+        /// <summary>
+        /// The definitions show their detail rows only where the pDisplayDetails parameter is "Yes".
+        /// </summary>
+        private bool DisplaysDetails
+        {
+            get { return _parameters.Any(p => p.Name == "pDisplayDetails" && p.Values.Contains("Yes")); }
         }
 
         private void AppendTable(StringBuilder html, ReportDataSource source, SubreportProcessingEventHandler subreport)

@@ -6,8 +6,8 @@ namespace Microsoft.Reporting.WebForms
     using System.Web.UI.WebControls;
 
     /// <summary>
-    /// The viewer control. Its LocalReport is kept in the session, so that a postback after a view
-    /// (an export, say) still finds the report.
+    /// The viewer control. Its LocalReport is kept in the session, so that a postback of the same page
+    /// after a view (an export, say) still finds the report; a fresh open of a page starts with none.
     /// </summary>
     public class ReportViewer : WebControl
     {
@@ -19,9 +19,8 @@ namespace Microsoft.Reporting.WebForms
             {
                 if (_localReport != null) return _localReport;
                 var session = Context == null ? null : Context.Session;
-                var key = "ReportViewer:" + UniqueID;
-                _localReport = (session == null ? null : session[key] as LocalReport) ?? new LocalReport();
-                if (session != null) session[key] = _localReport;
+                _localReport = (session == null || !Page.IsPostBack ? null : session[Key] as LocalReport) ?? new LocalReport();
+                if (session != null) session[Key] = _localReport;
                 return _localReport;
             }
         }
@@ -32,7 +31,15 @@ namespace Microsoft.Reporting.WebForms
         public void Reset()
         {
             _localReport = null;
-            if (Context != null && Context.Session != null) Context.Session.Remove("ReportViewer:" + UniqueID);
+            if (Context != null && Context.Session != null) Context.Session.Remove(Key);
+        }
+
+        /// <summary>
+        /// The session key of this page's viewer.
+        /// </summary>
+        private string Key
+        {
+            get { return "ReportViewer:" + Page.AppRelativeVirtualPath + ":" + UniqueID; }
         }
 
         protected override HtmlTextWriterTag TagKey
