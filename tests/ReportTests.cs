@@ -218,15 +218,19 @@ public class ReportTests
     }
 
     /// <summary>
-    /// Views an evaluation report of the form over 2026, or with empty dates.
+    /// Views an evaluation report of the form over 2026, or with empty dates, with the given extra fields.
     /// </summary>
-    private static async Task<HttpResponseMessage> EvalViewAsync(Site site, TestUser user, int form, string type, string by, bool dates = true)
+    private static async Task<HttpResponseMessage> EvalViewAsync(Site site, TestUser user, int form, string type, string by, bool dates = true, params (string, string)[] extra)
     {
         var page = await site.GetStringAsync("EvalReports.aspx");
-        return await site.PostBackAsync("EvalReports.aspx", page, (Field + "ReportType", type), (Field + "ReportBy", by),
-            (Field + "txtDateStart", dates ? "2026-01-01" : ""), (Field + "txtDateEnd", dates ? "2026-12-31" : ""), (Field + "selectedForm", form.ToString()),
-            (Field + "txtQAForm", "Report form"), (Field + "EvaluationType", "0"), (Field + "OptionString", $"AND (CI.GroupNum IN ({user.GroupNum}))"),
-            (Field + "btnView", "View"));
+        var fields = new List<(string, string)>
+        {
+            (Field + "ReportType", type), (Field + "ReportBy", by), (Field + "txtDateStart", dates ? "2026-01-01" : ""), (Field + "txtDateEnd", dates ? "2026-12-31" : ""),
+            (Field + "selectedForm", form.ToString()), (Field + "txtQAForm", "Report form"), (Field + "EvaluationType", "0"),
+            (Field + "OptionString", $"AND (CI.GroupNum IN ({user.GroupNum}))"), (Field + "btnView", "View")
+        };
+        fields.AddRange(extra);
+        return await site.PostBackAsync("EvalReports.aspx", page, fields.ToArray());
     }
 
     [Fact]
@@ -248,10 +252,7 @@ public class ReportTests
             Assert.Contains("<th>pFormName</th><td>Report form</td>", answer);
             Assert.Equal(new[] { "Greeting?:4", "Closing?:1" }, Rows(answer).Select(r => r[11] + ":" + r[8]));
         }
-        var none = await site.GetStringAsync("EvalReports.aspx");
-        var empty = await (await site.PostBackAsync("EvalReports.aspx", none, (Field + "ReportType", "1"), (Field + "ReportBy", "1"),
-            (Field + "txtDateStart", "2026-01-01"), (Field + "txtDateEnd", "2026-12-31"), (Field + "selectedForm", form.ToString()),
-            (Field + "MinScore", "9"), (Field + "MaxScore", "10"), (Field + "EvaluationType", "0"), (Field + "btnView", "View"))).Content.ReadAsStringAsync();
+        var empty = await (await EvalViewAsync(site, user, form, "1", "1", true, (Field + "MinScore", "9"), (Field + "MaxScore", "10"))).Content.ReadAsStringAsync();
         Assert.Contains("No record found.", empty);
     }
 

@@ -100,17 +100,9 @@ namespace Microsoft.Reporting.WebForms
                 if (subreport == null) continue;
                 var args = new SubreportProcessingEventArgs(properties.Select(p => new ReportParameter("p" + p.Name, Format(p.GetValue(item, null)))));
                 html.Append("<tr class=\"subreport\"><td colspan=\"").Append(properties.Length).Append("\">");
-                try
-                {
-                    subreport(this, args);
-                    foreach (var detail in args.DataSources)
-                        AppendTable(html, detail, null);
-                }
-                catch (Exception)
-                {
-                    // As the real viewer does, a failing subreport shows a message in its place.
-                    html.Append("Error: Subreport could not be shown.");
-                }
+                subreport(this, args);
+                foreach (var detail in args.DataSources)
+                    AppendTable(html, detail, null);
                 html.Append("</td></tr>");
             }
             html.Append("</table>");
