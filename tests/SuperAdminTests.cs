@@ -79,7 +79,7 @@ public class SuperAdminTests
     public async Task Logs_AreListedViewedSelectedAndDeleted()
     {
         var logs = Path.Combine(Site.Root, "src", "Logs");
-        var names = Enumerable.Range(1, 3).Select(i => $"TestLog{i}_{Guid.NewGuid():N}").ToArray();
+        var names = Enumerable.Range(1, 4).Select(i => $"TestLog{i}_{Guid.NewGuid():N}").ToArray();
         foreach (var name in names)
             File.WriteAllLines(Path.Combine(logs, name + ".txt"), new[] { Cryptography.Encrypt("first line of " + name), Cryptography.Encrypt("second line") });
         try
@@ -101,12 +101,12 @@ public class SuperAdminTests
             var all = await (await site.PostBackAsync("Logs.aspx", deleted, ("__EVENTTARGET", header), (header, "on"))).Content.ReadAsStringAsync();
             Assert.Equal(Regex.Matches(all, "\\$CheckBox1\"").Count, Regex.Matches(all, "\\$CheckBox1\" checked=\"checked\"").Count);
 
-            var ticked = names.Skip(1).Select(name => (Row(all, name) + "$CheckBox1", "on")).Append((header, "on")).ToList();
+            var ticked = names.Skip(1).Take(2).Select(name => (Row(all, name) + "$CheckBox1", "on")).Append((header, "on")).ToList();
             ticked.Add(("__EVENTTARGET", Regex.Match(all, "__doPostBack\\(&#39;([^&]+\\$lnkDeleteAll)&#39;").Groups[1].Value));
             var emptied = await (await site.PostBackAsync("Logs.aspx", all, ticked.ToArray())).Content.ReadAsStringAsync();
             Assert.Contains("Deleted SuccessFully !!!", emptied);
-            Assert.All(names, name => Assert.False(File.Exists(Path.Combine(logs, name + ".txt"))));
-            Assert.NotEmpty(Directory.GetFiles(logs));
+            Assert.All(names.Take(3), name => Assert.False(File.Exists(Path.Combine(logs, name + ".txt"))));
+            Assert.True(File.Exists(Path.Combine(logs, names[3] + ".txt")));
         }
         finally
         {
