@@ -61,7 +61,6 @@ namespace PelviNix
         protected void Page_Load(object sender, EventArgs e)
         {
 
-            if (IsPostBack) return;
             var clsUsers = GetUserProperties();
             if (clsUsers.isSuperAdmin != "true") Response.Redirect("InvalidAccess.aspx", true);
             if (IsPostBack) return;
@@ -94,7 +93,6 @@ namespace PelviNix
                 if (oSourceText != null) txtServerName.Text = oSourceText.Value;
                 if (oCatalogText != null) txtDBName.Text = oCatalogText.Value;
 
-                if (oPasswordText != null) txtDBPassword.Attributes.Add("Value", Cryptography.Decrypt(oPasswordText.Value));
                 if (oUserText != null) txtDBUser.Text = oUserText.Value;
                 var oMasterUserid = oConfiguration.AppSettings.Settings["MasterDBUser"];
 
@@ -103,8 +101,6 @@ namespace PelviNix
                 if (oPageCount != null) txtPageCount.Text = oPageCount.Value;
                 if (oPages != null) ddlpages.SelectedIndex = ddlpages.Items.IndexOf(ddlpages.Items.FindByValue(ClsConfig.GetPages()));
                 if (oMasterUserid != null) txtMasterDBUser.Attributes.Add("Value", Cryptography.Decrypt(oMasterUserid.Value));
-
-                if (oMasterPassword != null) txtMasterDBPassword.Attributes.Add("Value", Cryptography.Decrypt(oMasterPassword.Value));
             }
             catch (Exception ex)
             {
@@ -134,7 +130,9 @@ namespace PelviNix
 
                 
                 if (oDebugLogEnabled != null) oDebugLogEnabled.Value = ddlDebugLog.SelectedValue;
-                var strConnection = string.Format("data source={0}; DATABASE={1};uid={2};PWD={3}", txtServerName.Text, txtDBName.Text, txtDBUser.Text, txtDBPassword.Text);
+                // The page does not send the passwords out: an empty password box keeps the stored one.
+                var strDbPassword = (txtDBPassword.Text == "" && oPasswordText != null) ? Cryptography.Decrypt(oPasswordText.Value) : txtDBPassword.Text;
+                var strConnection = string.Format("data source={0}; DATABASE={1};uid={2};PWD={3}", txtServerName.Text, txtDBName.Text, txtDBUser.Text, strDbPassword);
                 var oSqlConnection = new System.Data.SqlClient.SqlConnection(strConnection);
 
                 string strEncryptDbPassword;
@@ -145,7 +143,7 @@ namespace PelviNix
                     if (oCatalogText != null) oCatalogText.Value = txtDBName.Text;
                     if (oPasswordText != null)
                     {
-                        strEncryptDbPassword = Cryptography.Encrypt(txtDBPassword.Text);
+                        strEncryptDbPassword = Cryptography.Encrypt(strDbPassword);
                         oPasswordText.Value = strEncryptDbPassword;
                     }
                     if (oUserText != null) oUserText.Value = txtDBUser.Text;
@@ -169,7 +167,7 @@ namespace PelviNix
                     var strEncryptMasterUser = Cryptography.Encrypt(txtMasterDBUser.Text);
                     oMasterUserid.Value = strEncryptMasterUser;
                 }
-                if (oMasterPassword != null)
+                if (oMasterPassword != null && txtMasterDBPassword.Text != "")
                 {
                     var strEncryptMasterPassword = Cryptography.Encrypt(txtMasterDBPassword.Text);
                     oMasterPassword.Value = strEncryptMasterPassword;

@@ -42,12 +42,15 @@ namespace PelviNix
                     AddSessionVariables();
 
                     string mReturnUrl = Request["ReturnUrl"];
-                    if (mReturnUrl == null)
+                    // Only an address on this site: a relative one that names no other host.
+                    if (mReturnUrl == null || !Uri.IsWellFormedUriString(mReturnUrl, UriKind.Relative) || mReturnUrl.StartsWith("//") || mReturnUrl.StartsWith("/\\"))
                         mReturnUrl = "Search.aspx";
                     Response.Redirect(mReturnUrl, true);
                 }
                 else
                 {
+                    // The remembered password no longer signs in: forget it, so that it is not tried again.
+                    Response.Cookies.Add(new HttpCookie("aslogger") { Expires = DateTime.Now.AddDays(-1) });
                     spnErrporLabel.InnerText = "Username or passord is invalid,Please try again";
                 }
             }

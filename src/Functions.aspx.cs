@@ -53,6 +53,7 @@ namespace PelviNix
                 StringBuilder str = new StringBuilder();
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
+                    if (str.Length > 0) str.Append(",");
                     str.Append(Convert.ToString(dr["nLogedUserNum"]));
                     str.Append(",");
                     str.Append(Convert.ToString(dr["strLogedUserName"]));
@@ -63,7 +64,7 @@ namespace PelviNix
                     str.Append(",");
                     str.Append(Convert.ToString(dr["strLogedUserIP"]));
                     str.Append(",");
-                    str.Append(Convert.ToString(dr["strLogedUserPWD"]));
+                    // The password field stays empty: stored passwords are not sent to the browser.
                     str.Append(",");
                     str.Append(Convert.ToString(dr["bLogedUserROD"]));
                     str.Append(",");
@@ -245,7 +246,7 @@ namespace PelviNix
                         sb.Append("<Value ID=\"ID\">" + dr["ID"] + "</Value>");
                         sb.Append("<Value ID=\"CallID\">" + dr["CallID"] + "</Value>");
                         sb.Append("<Value ID=\"BookMarkPos\">" + dr["BookMarkPos"] + "</Value>");
-                        sb.Append("<Value ID=\"BookMakrText\">" + dr["BookMarkText"] + "</Value>");
+                        sb.Append("<Value ID=\"BookMakrText\">" + System.Security.SecurityElement.Escape(Convert.ToString(dr["BookMarkText"])) + "</Value>");
                         sb.Append("</Record>");
                     }
                     sb.Append("</Records></BOOKMARKINFO></VsWeb>");
@@ -277,7 +278,7 @@ namespace PelviNix
                         sb.Append("<Value ID=\"ID\">" + dr["ID"] + "</Value>");
                         sb.Append("<Value ID=\"CallID\">" + dr["CallID"] + "</Value>");
                         sb.Append("<Value ID=\"BookMarkPos\">" + dr["BookMarkPos"] + "</Value>");
-                        sb.Append("<Value ID=\"BookMakrText\">" + dr["BookMarkText"] + "</Value>");
+                        sb.Append("<Value ID=\"BookMakrText\">" + System.Security.SecurityElement.Escape(Convert.ToString(dr["BookMarkText"])) + "</Value>");
                         sb.Append("</Record>");
                     }
                     sb.Append("</Records></BOOKMARKINFO></VsWeb>");
@@ -775,9 +776,12 @@ namespace PelviNix
             return null;
         }
 
+        /// <summary>
+        /// A grid cell as a quoted script string: its text is HTML-encoded, as the grid shows cells as HTML.
+        /// </summary>
         public static string SurrondWithQuote(string data)
         {
-            return "'" + data + "'";
+            return "'" + HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlEncode(data)) + "'";
         }
 
         public static string SurrondWithQuote(int data)
@@ -865,7 +869,7 @@ namespace PelviNix
                 {
                     nShareAction = "<img src=\"Images/unshare.gif\" style=\"height:16px;\" onclick=\"ShareEvaluatoin(" + dr1["idx"].ToString() + ", 1);\" title=\"Click to share Evaluate\"/>";
                 }
-                sb.Append(SurrondWithQuote(nAction + "&nbsp;" + nShareAction) + ", ");
+                sb.Append("'" + HttpUtility.JavaScriptStringEncode(nAction + "&nbsp;" + nShareAction) + "', ");
                 sb.Append(SurrondWithQuote(dr1["CallIDIDX"].ToString()) + ", ");
                 sb.Append(SurrondWithQuote(dr1["UserNameIDX"].ToString()) + ", ");
                 sb.Append(SurrondWithQuote(dr1["GroupNameIDX"].ToString()) + ", ");

@@ -161,18 +161,20 @@ namespace PelviNix
                     var logFilePath = GetLogFilePath(lnkbtnFileLocation.Text);
                     if (logFilePath != null)
                     {
-                        StreamReader locStreamReader = new StreamReader(logFilePath);
-                        do
+                        using (StreamReader locStreamReader = new StreamReader(logFilePath))
                         {
-                            locFileLocation = locFileLocation + Cryptography.Decrypt(locStreamReader.ReadLine()) + "<br>";
-                        } while (locStreamReader.Peek() != -1);
-                        locStreamReader.Close();
+                            do
+                            {
+                                locFileLocation = locFileLocation + HttpUtility.HtmlEncode(Cryptography.Decrypt(locStreamReader.ReadLine())) + "<br>";
+                            } while (locStreamReader.Peek() != -1);
+                        }
                     }
                 }
                 dvLog.InnerHtml = locFileLocation;
             }
             catch (Exception ex)
             {
+                lblError.Text = ex.Message;
             }
         }
 

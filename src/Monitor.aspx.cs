@@ -48,6 +48,10 @@ namespace PelviNix
                     }
                 }
             }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
+            }
             catch (Exception ex)
             {
                 HttpContext.Current.Response.Redirect("Default.aspx", true);
@@ -151,8 +155,9 @@ namespace PelviNix
                         tempTbl.Rows.Add(oRow);
                         tempTbl.AcceptChanges();
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        ErrorHandler.WriteError(ex.Message);
                     }
                 }
 
@@ -170,8 +175,9 @@ namespace PelviNix
                     n.ChildNodes.Add(newNode);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ErrorHandler.WriteError(ex.Message);
             }
         }
 

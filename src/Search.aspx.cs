@@ -83,6 +83,10 @@ namespace PelviNix
             {
                 if (clsUsers.search != "1") Response.Redirect("InvalidAccess.aspx", true);
             }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
+            }
             catch(Exception ex)
             {
                 Response.Redirect("default.aspx", true);
@@ -200,6 +204,7 @@ namespace PelviNix
             }
             catch (Exception err)
             {
+                PelviNix.Layers.SiteCode.ErrorHandler.WriteError(err.Message);
             }
         }
         #endregion

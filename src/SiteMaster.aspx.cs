@@ -54,37 +54,37 @@ namespace PelviNix
 
         protected void Page_PreRender(object sender, EventArgs e)
         {
-            if (System.IO.Path.GetFileNameWithoutExtension(Request.RawUrl) == "Configurations")
+            if (System.IO.Path.GetFileNameWithoutExtension(Request.Path) == "Configurations")
             {
                 btnConfigurations.Style.Add("background-image", "url(Images/btnbgover.gif)");
                 btnConfigurations.Style.Add("border-color", "transparent");
             }
-            else if (System.IO.Path.GetFileNameWithoutExtension(Request.RawUrl) == "Logs")
+            else if (System.IO.Path.GetFileNameWithoutExtension(Request.Path) == "Logs")
             {
                 btnActivityLog.Style.Add("background-image", "url(Images/btnbgover.gif)");
                 btnActivityLog.Style.Add("border-color", "transparent");
             }
-            else if (System.IO.Path.GetFileNameWithoutExtension(Request.RawUrl) == "Search")
+            else if (System.IO.Path.GetFileNameWithoutExtension(Request.Path) == "Search")
             {
                 btnSearch.Style.Add("background-image", "url(Images/btnbgover.gif)");
                 btnSearch.Style.Add("border-color", "transparent");
             }
-            else if (System.IO.Path.GetFileNameWithoutExtension(Request.RawUrl) == "Monitor")
+            else if (System.IO.Path.GetFileNameWithoutExtension(Request.Path) == "Monitor")
             {
                 btnMonitor.Style.Add("background-image", "url(Images/btnbgover.gif)");
                 btnMonitor.Style.Add("border-color", "transparent");
             }
-                else if (System.IO.Path.GetFileNameWithoutExtension(Request.RawUrl) == "Reports")
+                else if (System.IO.Path.GetFileNameWithoutExtension(Request.Path) == "Reports")
             {
                 btnReports.Style.Add("background-image", "url(Images/btnbgover.gif)");
                 btnReports.Style.Add("border-color", "transparent");
             }
-               else if (System.IO.Path.GetFileNameWithoutExtension(Request.RawUrl) == "Evaluation" || System.IO.Path.GetFileNameWithoutExtension(Request.RawUrl) == "Evalcompleted" || System.IO.Path.GetFileNameWithoutExtension(Request.RawUrl) == "CampaignList" || System.IO.Path.GetFileNameWithoutExtension(Request.RawUrl) == "Campaign" )
+               else if (System.IO.Path.GetFileNameWithoutExtension(Request.Path) == "Evaluation" || System.IO.Path.GetFileNameWithoutExtension(Request.Path) == "Evalcompleted" || System.IO.Path.GetFileNameWithoutExtension(Request.Path) == "CampaignList" || System.IO.Path.GetFileNameWithoutExtension(Request.Path) == "Campaign" )
             {
                 btnEvaluation.Style.Add("background-image", "url(Images/btnbgover.gif)");
                 btnEvaluation.Style.Add("border-color", "transparent");
             }
-                  else if (System.IO.Path.GetFileNameWithoutExtension(Request.RawUrl) == "EvalReports")
+                  else if (System.IO.Path.GetFileNameWithoutExtension(Request.Path) == "EvalReports")
             {
                 btnEvalReports.Style.Add("background-image", "url(Images/btnbgover.gif)");
                 btnEvalReports.Style.Add("border-color", "transparent");

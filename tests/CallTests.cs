@@ -57,6 +57,12 @@ public class CallTests
         var first = Grid(await site.CallAsync("GetProducts", Search(rows: 2, sidx: "CallDurationIDX", sord: "desc")));
         Assert.Equal(new[] { calls[4], calls[3] }, first.Calls);
         Assert.Equal(5, first.Records);
+        using (var other = new TestUser(ownGroup: true))
+        {
+            other.AddCall("p", "20260201120000", 1000);
+            using var otherSite = await Site.SignedInAsync(other);
+            Assert.Equal(1, Grid(await otherSite.CallAsync("GetProducts", Search())).Records);
+        }
         var next = await site.CallAsync("GetProductsNextPage", Search(page: 2, rows: 2, sidx: "CallDurationIDX", sord: "desc")
             .Where(a => a.Key is not ("RatingLevel" or "CallDirection" or "CallAnswered")).ToDictionary());
         Assert.Equal(new[] { calls[2], calls[1] }, Grid(next).Calls);
@@ -85,7 +91,7 @@ public class CallTests
             ("UpdateCallStatus", id => new { CallIDIDX = id, iRow = "1", iCol = "2", Flag = "1" }, "Call Status Updated Suucessfully"),
             ("DeverDeleteCall", id => new { CallIDIDX = id, iRow = "1", iCol = "3", Flag = "1" }, "Call Status Updated Suucessfully"),
             ("UpdateCallRating", id => new { CallIDIDX = id, CallRating = "4" }, "Call Status Updated Suucessfully"),
-            ("ManageComments", id => new { Comments = "called back", CallID = id }, "Comments Updated Sucessfully"),
+            ("ManageComments", id => new { Comments = "called back: 'a' < b & c", CallID = id }, "Comments Updated Sucessfully"),
             ("AddTag", id => new { Comments = "urgent", CallID = id }, "Tag added Sucessfully"),
         };
         foreach (var (method, arguments, success) in edits)
@@ -96,7 +102,7 @@ public class CallTests
         var grid = await site.CallAsync("GetProducts", Search());
         Assert.Contains($"'', '1', '1', '1', '0', '{call}'", grid);
         Assert.Contains("4star.gif", grid);
-        Assert.Contains("'urgent', '', 'called back'", grid);
+        Assert.Contains("'urgent', '', 'called back: &#39;a&#39; &lt; b &amp; c'", grid);
     }
 
     [Fact]
@@ -115,9 +121,9 @@ public class CallTests
         using var user = new TestUser(ownGroup: true);
         var call = user.AddCall("k", "20260301093000", 30000);
         using var site = await Site.SignedInAsync(user);
-        Assert.Equal("BookMark Saved suucessfully", await site.CallAsync("SaveBooksMarks", new { GridPlayIdx = call, lPlayPos = "12", bstrBookMark = "greeting", lSaveType = "0" }));
+        Assert.Equal("BookMark Saved suucessfully", await site.CallAsync("SaveBooksMarks", new { GridPlayIdx = call, lPlayPos = "12", bstrBookMark = "greeting <hi> & bye", lSaveType = "0" }));
         var saved = await site.CallAsync("GetBooksMarkBYCallID", new { GridPlayIdx = call });
-        Assert.Contains("<Value ID=\"BookMarkPos\">12</Value><Value ID=\"BookMakrText\">greeting</Value>", saved);
+        Assert.Equal("greeting <hi> & bye", System.Xml.Linq.XDocument.Parse(saved).Descendants("Value").Single(v => (string)v.Attribute("ID") == "BookMakrText").Value);
         var id = Regex.Match(saved, "<Value ID=\"ID\">(\\d+)</Value>").Groups[1].Value;
         Assert.Equal("BookMark Updated Suucessfully", await site.CallAsync("UpdateBookMarks", new { lPlayPos = id, bstrBookMark = "farewell" }));
         Assert.Contains("<Value ID=\"BookMakrText\">farewell</Value>",
@@ -167,13 +173,17 @@ public class CallTests
     {
         using var user = new TestUser(ownGroup: true);
         using var outsider = new TestUser();
-        Db.Scalar("INSERT INTO MonitorSignin (UserNum, UserIP, ROD, POD, SOD, EOD) VALUES ($1, '10.1.1.1', 1, 0, 5, 6), ($2, '10.1.1.2', 0, 0, 0, 0)", user.UserNum, outsider.UserNum);
+        Db.Scalar("INSERT INTO MonitorSignin (UserNum, UserIP, SigninPWD, ROD, POD, SOD, EOD) VALUES ($1, '10.1.1.1', 'pw1', 1, 0, 5, 6), ($2, '10.1.1.2', 'pw2', 0, 0, 0, 0)", user.UserNum, outsider.UserNum);
         Db.Scalar("INSERT INTO Channels (ChannelID, Ext, UserNum, GroupNum, ChannelName) VALUES ($1, $2, $3, $4, 'desk'), ($5, 'x', $6, 1, 'other')",
                   user.UserNum, user.Ext, user.UserNum, user.GroupNum, outsider.UserNum, outsider.UserNum);
         try
         {
             using var site = await Site.SignedInAsync(user);
-            Assert.Equal($"{user.UserNum},{user.Name},{user.GroupNum},{user.Ext},10.1.1.1,,1,0,5,6", await site.CallAsync("GetMonitoringSignin", new { }));
+            var signedIn = $"{user.UserNum},{user.Name},{user.GroupNum},{user.Ext},10.1.1.1,,1,0,5,6";
+            Assert.Equal(signedIn, await site.CallAsync("GetMonitoringSignin", new { }));
+            using var outsiderSite = await Site.SignedInAsync(outsider);
+            var both = new[] { signedIn, $"{outsider.UserNum},{outsider.Name},1,{outsider.Ext},10.1.1.2,,0,0,0,0" }.OrderBy(s => int.Parse(s.Split(',')[0]));
+            Assert.Equal(string.Join(",", both), await outsiderSite.CallAsync("GetMonitoringSignin", new { }));
             var channels = await site.CallAsync("GetMonitoringChannels", new { OptionSTR = $" AND (CI.GroupNum IN ({user.GroupNum}))" });
             Assert.Contains($"\"ChannelID\":{user.UserNum},", channels);
             Assert.DoesNotContain($"\"ChannelID\":{outsider.UserNum},", channels);

@@ -76,12 +76,12 @@ public class EvaluationTests
     {
         using var user = new TestUser();
         using var site = await Site.SignedInAsync(user);
-        var form = await NewFormAsync(site, "Dated");
+        var form = await NewFormAsync(site, "Dated <Tom's>");
         foreach (var id in new[] { "0", form.ToString() })
             Assert.Equal("error occured during QA Evaluation insertion,Please try again",
                 await site.CallAsync("SaveEvaluationForm", new { txtCompaign = "Undated", StartDate = "", EndDate = "", chkActiveAfterDate = "0", isShared = "1", surveyID = id }));
         var list = await site.CallAsync("GetSurveyList", new { page = 1, rows = 50, sidx = "idx", sord = "desc" });
-        Assert.Contains($"cell:[ '{form}', 'Dated',", list);
+        Assert.Contains($"cell:[ '{form}', 'Dated &lt;Tom&#39;s&gt;',", list);
         Assert.DoesNotContain("Undated", list);
     }
 

@@ -57,6 +57,6 @@ public class RuleTests
         grid.SetTotalRecCount(41);
         var json = grid.ToJson();
         Assert.StartsWith("{total: '3', page: '2', records: '41',", json);
-        Assert.Contains("'vip\nlate'", json);
+        Assert.Contains("'vip\\nlate'", json);
     }
 }

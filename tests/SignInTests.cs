@@ -80,20 +80,29 @@ public class SignInTests
             using var next = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = site.Client.BaseAddress };
             next.DefaultRequestHeaders.Add("Cookie", remembered.Split(';')[0]);
             Assert.EndsWith("Search.aspx", Site.Location(await next.GetAsync("Default.aspx")));
+            Assert.Equal("/Reports.aspx", Site.Location(await next.GetAsync("Default.aspx?ReturnUrl=%2fReports.aspx")));
+            Assert.Equal("/Search.aspx", Site.Location(await next.GetAsync("Default.aspx?ReturnUrl=http%3a%2f%2fexample.com%2f")));
         }
     }
 
     [Fact]
-    public async Task ChangePassword_NewPasswordSignsIn_OldOneDoesNot()
+    public async Task ChangePassword_NewPasswordSignsIn_OldOneDoesNot_NorDoesTheRememberedOne()
     {
         using var user = new TestUser();
-        var (site, _) = await SignedInAsync(user);
+        var (site, signedIn) = await SignedInAsync(user, ("cbAutoLogin", "on"));
         using (site)
         {
             var page = await site.GetStringAsync("ChangePassword.aspx");
             var answer = await site.PostBackAsync("ChangePassword.aspx", page, ("ctl00$MainContent$txtNewPWD", "New@456"),
                 ("ctl00$MainContent$txtConfirmNewPWD", "New@456"), ("ctl00$MainContent$btnSave", "Save"));
             Assert.Contains("Password has been changed successfully !", await answer.Content.ReadAsStringAsync());
+
+            var remembered = signedIn.Headers.GetValues("Set-Cookie").Single(c => c.StartsWith("aslogger=")).Split(';')[0];
+            using var next = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = site.Client.BaseAddress };
+            next.DefaultRequestHeaders.Add("Cookie", remembered);
+            var visit = await next.GetAsync("Default.aspx");
+            Assert.Contains("Username or passord is invalid,Please try again", await visit.Content.ReadAsStringAsync());
+            Assert.Contains(visit.Headers.GetValues("Set-Cookie"), c => c.StartsWith("aslogger=;"));
         }
         using var withNew = new Site();
         Assert.EndsWith("/Search.aspx", Site.Location(await withNew.SignInAsync(user.Name, "New@456")));

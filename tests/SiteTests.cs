@@ -27,7 +27,7 @@ public class SiteTests
         var page = await site.GetStringAsync("Configurations.aspx");
         Assert.Contains($"value=\"{Site.Setting("DataSource")}\"", page);
         Assert.Contains($"value=\"{Site.Setting("DBName")}\"", page);
-        Assert.Contains($"Value=\"{Site.DecryptedSetting("DBPassword")}\"", page);
+        Assert.DoesNotMatch("type=\"password\"[^>]*[Vv]alue=", page);
         Assert.Contains($"Value=\"{Site.SuperAdmin}\"", page);
     }
 

@@ -18,15 +18,21 @@ public class SuperAdminTests
         return site;
     }
 
-    private static async Task<string> SaveSettingsAsync(Site site, string dbPassword, string pageCount)
+    /// <summary>
+    /// Posts the settings form, as the given client, on the settings page that the super admin sees.
+    /// </summary>
+    private static async Task<HttpResponseMessage> PostSettingsAsync(Site site, string dbPassword, string pageCount, string masterPassword = Site.SuperAdminPassword)
     {
-        var page = await site.GetStringAsync("Configurations.aspx");
-        var answer = await site.PostBackAsync("Configurations.aspx", page, (Field + "ddlDebugLog", "off"), (Field + "ddlpages", "5"),
+        using var admin = await SuperAdminAsync();
+        var page = await admin.GetStringAsync("Configurations.aspx");
+        return await site.PostBackAsync("Configurations.aspx", page, (Field + "ddlDebugLog", "off"), (Field + "ddlpages", "5"),
             (Field + "txtPageCount", pageCount), (Field + "txtServerName", Site.Setting("DataSource")), (Field + "txtDBName", Site.Setting("DBName")),
             (Field + "txtDBUser", Site.Setting("DBUser")), (Field + "txtDBPassword", dbPassword), (Field + "txtMasterDBUser", Site.SuperAdmin),
-            (Field + "txtMasterDBPassword", Site.SuperAdminPassword), (Field + "btnSubmit", "Save"));
-        return await answer.Content.ReadAsStringAsync();
+            (Field + "txtMasterDBPassword", masterPassword), (Field + "btnSubmit", "Save"));
     }
+
+    private static async Task<string> SaveSettingsAsync(Site site, string dbPassword, string pageCount, string masterPassword = Site.SuperAdminPassword) =>
+        await (await PostSettingsAsync(site, dbPassword, pageCount, masterPassword)).Content.ReadAsStringAsync();
 
     private static async Task WithWebConfigRestoredAsync(Func<Task> test)
     {
@@ -44,14 +50,15 @@ public class SuperAdminTests
     }
 
     [Fact]
-    public async Task SavingWorkingSettings_WritesThemToWebConfig_AndTheSiteRunsWithThem()
+    public async Task SavingWorkingSettings_WithThePasswordBoxesLeftEmpty_WritesThemToWebConfig_AndTheSiteRunsWithThem()
     {
         await WithWebConfigRestoredAsync(async () =>
         {
+            var dbPassword = Site.Setting("DBPassword");
             using (var site = await SuperAdminAsync())
-                Assert.Contains("Changes has been saved successfully !", await SaveSettingsAsync(site, Site.DecryptedSetting("DBPassword"), "7"));
+                Assert.Contains("Changes has been saved successfully !", await SaveSettingsAsync(site, "", "7", masterPassword: ""));
             await Site.SettledAsync();
-            Assert.Equal(("7", "5", "off"), (Site.Setting("PageCount"), Site.Setting("Pages"), Site.Setting("isDebugLogEnabled")));
+            Assert.Equal(("7", "5", "off", dbPassword), (Site.Setting("PageCount"), Site.Setting("Pages"), Site.Setting("isDebugLogEnabled"), Site.Setting("DBPassword")));
             Assert.Equal(Cryptography.Encrypt(Site.SuperAdmin), Site.Setting("MasterDBUser"));
             Assert.Equal(Cryptography.Encrypt(Site.SuperAdminPassword), Site.Setting("MastyerDBPassword"));
 
@@ -76,12 +83,26 @@ public class SuperAdminTests
     }
 
     [Fact]
+    public async Task SettingsPostedByAUser_GoToInvalidAccess_AndAreNotSaved()
+    {
+        await WithWebConfigRestoredAsync(async () =>
+        {
+            var config = File.ReadAllText(Path.Combine(Site.Root, "src", "Web.config"));
+            using var user = new TestUser();
+            using var site = await Site.SignedInAsync(user);
+            var answer = await PostSettingsAsync(site, Site.DecryptedSetting("DBPassword"), "7");
+            Assert.EndsWith("/InvalidAccess.aspx", Site.Location(answer));
+            Assert.Equal(config, File.ReadAllText(Path.Combine(Site.Root, "src", "Web.config")));
+        });
+    }
+
+    [Fact]
     public async Task Logs_AreListedViewedSelectedAndDeleted()
     {
         var logs = Path.Combine(Site.Root, "src", "Logs");
         var names = Enumerable.Range(1, 4).Select(i => $"TestLog{i}_{Guid.NewGuid():N}").ToArray();
         foreach (var name in names)
-            File.WriteAllLines(Path.Combine(logs, name + ".txt"), new[] { Cryptography.Encrypt("first line of " + name), Cryptography.Encrypt("second line") });
+            File.WriteAllLines(Path.Combine(logs, name + ".txt"), new[] { Cryptography.Encrypt("first line of " + name), Cryptography.Encrypt("second line: x < y & z") });
         try
         {
             using var site = await SuperAdminAsync();
@@ -90,7 +111,7 @@ public class SuperAdminTests
             Assert.All(names, name => Assert.NotEmpty(Row(page, name)));
 
             var viewed = await (await site.PostBackAsync("Logs.aspx", page, ("__EVENTTARGET", Row(page, names[0]) + "$lnkDownLoadFile"))).Content.ReadAsStringAsync();
-            Assert.Contains($"first line of {names[0]}<br>second line<br>", viewed);
+            Assert.Contains($"first line of {names[0]}<br>second line: x &lt; y &amp; z<br>", viewed);
 
             var deleted = await (await site.PostBackAsync("Logs.aspx", viewed, ("__EVENTTARGET", Row(viewed, names[0]) + "$lnkDelete"))).Content.ReadAsStringAsync();
             Assert.Contains("Deleted SuccessFully !!!", deleted);

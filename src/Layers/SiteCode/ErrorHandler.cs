@@ -112,9 +112,11 @@ namespace PelviNix.Layers.SiteCode
 		{
 			try
 			{
-				// Login events go into the same DebugLog file as WriteDebug. This method does not
-				// create ~/Logs. If the folder is missing, the exception reaches WriteError, which
-				// creates the folder, but this entry is lost.
+				// Login events go into the same DebugLog file as WriteDebug.
+				if (!Directory.Exists(HttpContext.Current.Server.MapPath("~/Logs"))) // If Folder Does Not Exist. Create It.
+				{
+					Directory.CreateDirectory(HttpContext.Current.Server.MapPath("~/Logs"));
+				}
 				string path = "~/Logs/DebugLog" + "[" + DateTime.Today.ToString("dd-MMM-yyyy") + "]" + ".txt";
 				if (!File.Exists(HttpContext.Current.Server.MapPath(path))) // If File Does Not Exist. Create New
 				{
@@ -137,8 +139,11 @@ namespace PelviNix.Layers.SiteCode
 		{
 			try
 			{
-				// Logout events share the DebugLog file, and the same folder rule as loginStatus
-				// applies.
+				// Logout events share the DebugLog file.
+				if (!Directory.Exists(HttpContext.Current.Server.MapPath("~/Logs"))) // If Folder Does Not Exist. Create It.
+				{
+					Directory.CreateDirectory(HttpContext.Current.Server.MapPath("~/Logs"));
+				}
 				string path = "~/Logs/DebugLog" + "[" + DateTime.Today.ToString("dd-MMM-yyyy") + "]" + ".txt";
 				if (!File.Exists(HttpContext.Current.Server.MapPath(path))) // If File Does Not Exist. Create New
 				{

@@ -91,7 +91,7 @@ namespace PelviNix.Layers.SiteCode
                 jsonString.Append(SurrondWithQuote(Products[i].DirectionIDX) + ", ");
                 jsonString.Append(SurrondWithQuote(Products[i].CallerIDX) + ", ");
                 jsonString.Append(SurrondWithQuote(Products[i].CalledIDX) + ", ");
-                jsonString.Append(SurrondWithQuote(Products[i].CallRating) + ", ");
+                jsonString.Append("'" + System.Web.HttpUtility.JavaScriptStringEncode(Products[i].CallRating) + "', ");
                 jsonString.Append(SurrondWithQuote(RemoveBadChars(Products[i].CallTagIDX)) + ", ");
                 jsonString.Append(SurrondWithQuote(RemoveBadChars(Products[i].BookmarksIDX)) + ", ");
                 jsonString.Append(SurrondWithQuote(RemoveBadChars(Products[i].CallCommentIDX)) + ", ");

@@ -2,17 +2,16 @@ using System;
 using System.Collections.Generic;
 using Demos.jQueryAJAX.Core;
 using System.Data;
+using System.Web;
 
 namespace PelviNix.Layers.SiteCode
 {
     /// <summary>
-    /// Static helpers that load grid rows of recorded calls and keep the last total match count for
-    /// paging.
+    /// Static helpers that load grid rows of recorded calls and keep the session's last total match
+    /// count for paging.
     /// </summary>
     public class ProductRepository
     {
-        static int _totalRecordsCount;
-
         /// <summary>
         /// Builds one grid page from the first table of the returned DataSet. An empty table gives
         /// an empty list.
@@ -99,26 +98,24 @@ namespace PelviNix.Layers.SiteCode
         }
 
         /// <summary>
-        /// Runs the search and returns only its match count, which is also stored for
+        /// Runs the search and returns only its match count, which is also stored in the session for
         /// GetTotalRowCount. No rows come back from this call.
         /// </summary>
         public static int GetProducts(string bufferName, string startDate, string endDate, string startTime, string endTime, string startDuration, string endDuration, int totalCount, string fieldsText, string field, string critical, string starMark, string bookmark, string lod, string ratingLevel, string CallDirection, string CallAnswered, string optionStr, string userNum, string sidx, string sord, int page, int rows)
         {
             int count = ClsDao.FindCalls(bufferName, startDate, endDate, startTime, endTime, startDuration, endDuration, totalCount, fieldsText, field, critical, starMark, bookmark, lod, ratingLevel, CallDirection, CallAnswered, optionStr, userNum);
 
-            // This static field is shared by every caller in the process, so it holds the count
-            // from whichever search ran last.
-            _totalRecordsCount = count;
+            HttpContext.Current.Session["ProductRepository.TotalRecordsCount"] = count;
 
             return count;
         }
 
         /// <summary>
-        /// Returns zero until GetProducts has completed at least once in this process.
+        /// Returns zero until GetProducts has completed at least once in this session.
         /// </summary>
         public static int GetTotalRowCount()
         {
-            return _totalRecordsCount;
+            return Convert.ToInt32(HttpContext.Current.Session["ProductRepository.TotalRecordsCount"]);
         }
     }
 }

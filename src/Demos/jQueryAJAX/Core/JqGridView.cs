@@ -25,9 +25,12 @@ namespace Demos.jQueryAJAX.Core
             get { return _page; }
         }
 
+        /// <summary>
+        /// A grid cell as a quoted script string: its text is HTML-encoded, as the grid shows cells as HTML.
+        /// </summary>
         protected string SurrondWithQuote(String data)
         {
-            return "'" + data + "'";
+            return "'" + System.Web.HttpUtility.JavaScriptStringEncode(System.Web.HttpUtility.HtmlEncode(data)) + "'";
         }
 
         protected string SurrondWithQuote(Int32 data)
