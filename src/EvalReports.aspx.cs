@@ -162,8 +162,9 @@ namespace PelviNix
                     N.ChildNodes.Add(node);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Layers.SiteCode.ErrorHandler.WriteError(ex.Message);
             }
         }
 
@@ -183,9 +184,9 @@ namespace PelviNix
                 {
                     LoadRequiredReport();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    Layers.SiteCode.ErrorHandler.WriteError(ex.Message);
                     HttpContext.Current.Response.Redirect("Default.aspx", true);
 
                 }
@@ -199,7 +200,7 @@ namespace PelviNix
 
             stDateStart = (txtDateStart.Text == "") ? "" : Convert.ToDateTime(txtDateStart.Text).ToString("yyyyMMdd");
 
-            string stDateEnd = (txtDateStart.Text == "") ? "" : Convert.ToDateTime(txtDateEnd.Text).ToString("yyyyMMdd");
+            string stDateEnd = (txtDateEnd.Text == "") ? "" : Convert.ToDateTime(txtDateEnd.Text).ToString("yyyyMMdd");
             var qaFormId = selectedForm.Value;
             var minscore = (MinScore.Text == "") ? "0" : MinScore.Text;
             var maxscore = (MaxScore.Text == "") ? "0" : MaxScore.Text;
@@ -332,10 +333,10 @@ namespace PelviNix
         public void SetReportParameters(double totalScore)
         {
             var stParam = "pFromDate";
-            var pFromDate = new Microsoft.Reporting.WebForms.ReportParameter(stParam, Convert.ToDateTime(txtDateStart.Text).ToString(DateTimeHelper.DateOutputFormat));
+            var pFromDate = new Microsoft.Reporting.WebForms.ReportParameter(stParam, (txtDateStart.Text == "") ? "" : Convert.ToDateTime(txtDateStart.Text).ToString(DateTimeHelper.DateOutputFormat));
 
             stParam = "pToDate";
-            var pToDate = new Microsoft.Reporting.WebForms.ReportParameter(stParam, Convert.ToDateTime(txtDateEnd.Text).ToString(DateTimeHelper.DateOutputFormat));
+            var pToDate = new Microsoft.Reporting.WebForms.ReportParameter(stParam, (txtDateEnd.Text == "") ? "" : Convert.ToDateTime(txtDateEnd.Text).ToString(DateTimeHelper.DateOutputFormat));
             var pUserName = new Microsoft.Reporting.WebForms.ReportParameter("pFormName", txtQAForm.Value);
 
             var paramTotalScore = new Microsoft.Reporting.WebForms.ReportParameter("paramTotalScore", ("[Score: " + totalScore + "]"));

@@ -127,13 +127,12 @@ namespace PelviNix
             get { return Server.MapPath("~/Templates.xml"); }
         }
 
+        /// <summary>
+        /// The signed-in user's number, under which the user's own templates are kept.
+        /// </summary>
         public string UserId {
             get {
-                if (!string.IsNullOrEmpty(Request.QueryString["uId"]))
-                {
-                    return Request.QueryString["uId"];
-                }
-                return "Temp1000";
+                return GetUserProperties().UserNum ?? string.Empty;
             }
         }
 
@@ -294,8 +293,9 @@ namespace PelviNix
                     treeNode.ChildNodes.Add(objTreeNode);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ErrorHandler.WriteError(ex.Message);
             }
         }
 
@@ -400,6 +400,7 @@ namespace PelviNix
             }
             catch (Exception ex)
             {
+                ErrorHandler.WriteError(ex.Message);
                 HttpContext.Current.Response.Redirect("Default.aspx", true);
             }
         }
@@ -482,7 +483,8 @@ namespace PelviNix
                         _reportResponse.CallInfoDetails.FindAll(
                             cd =>
                             cd.Key == e.Parameters["pKey"].Values[0] &&
-                            cd.CallDate.Date.Month == Convert.ToDateTime(e.Parameters["pCallDate"].Values[0]).Month);
+                            cd.CallDate.Date.Month == Convert.ToDateTime(e.Parameters["pCallDate"].Values[0]).Month &&
+                            cd.CallDate.Date.Year == Convert.ToDateTime(e.Parameters["pCallDate"].Values[0]).Year);
                     reportDataSources.Add(new ReportDataSource("dsCallDetail", callInfoDetail2));
                     break;
                 case "4":

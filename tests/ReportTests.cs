@@ -119,6 +119,13 @@ public class ReportTests
         Assert.Contains(user.UserNum + "r2", subreports[0]);
         Assert.DoesNotContain(user.UserNum + "r3", subreports[0]);
         Assert.Contains(user.UserNum + "r3", subreports[1]);
+
+        user.AddCall("r5", "20250305090000", 10000);
+        page = await ViewAsync(site, user, ("hdnRptType", "1"), ("IDDReportType", "1"), ("IDChkViewCallDetail", "on"), ("IDXAxis", "3"), ("hdnRprtID", "3"),
+            ("IDDateStart", "2025-03-01"), ("IDDateEnd", "2026-04-30"));
+        var months = page.Split("<tr class=\"subreport\">").Skip(1).Select(s => s[..s.IndexOf("</table></td></tr>")]).ToArray();
+        Assert.Contains(months, m => m.Contains(user.UserNum + "r5") && !m.Contains(user.UserNum + "r1"));
+        Assert.Contains(months, m => m.Contains(user.UserNum + "r1") && !m.Contains(user.UserNum + "r5"));
     }
 
     [Fact]
@@ -179,6 +186,10 @@ public class ReportTests
                 ("txtTemplateName", name), ("btnSaveTemplate", "Save template")))).Content.ReadAsStringAsync();
             Assert.Contains("Template Save successfully!", saved);
             Assert.Contains($"<option value=\"{name}\">{name}</option>", saved);
+            using (var other = new TestUser())
+            using (var otherSite = await Site.SignedInAsync(other))
+                foreach (var page in new[] { "Reports.aspx", "Reports.aspx?uId=" + user.UserNum })
+                    Assert.DoesNotContain(name, await otherSite.GetStringAsync(page));
 
             var again = await (await site.PostBackAsync("Reports.aspx", saved, View(user, ("btnView", null), ("txtTemplateName", name),
                 ("btnSaveTemplate", "Save template")))).Content.ReadAsStringAsync();
@@ -218,14 +229,14 @@ public class ReportTests
     }
 
     /// <summary>
-    /// Views an evaluation report of the form over 2026, or with empty dates, with the given extra fields.
+    /// Views an evaluation report of the form over 2026, or between the given dates, with the given extra fields.
     /// </summary>
-    private static async Task<HttpResponseMessage> EvalViewAsync(Site site, TestUser user, int form, string type, string by, bool dates = true, params (string, string)[] extra)
+    private static async Task<HttpResponseMessage> EvalViewAsync(Site site, TestUser user, int form, string type, string by, string start = "2026-01-01", string end = "2026-12-31", params (string, string)[] extra)
     {
         var page = await site.GetStringAsync("EvalReports.aspx");
         var fields = new List<(string, string)>
         {
-            (Field + "ReportType", type), (Field + "ReportBy", by), (Field + "txtDateStart", dates ? "2026-01-01" : ""), (Field + "txtDateEnd", dates ? "2026-12-31" : ""),
+            (Field + "ReportType", type), (Field + "ReportBy", by), (Field + "txtDateStart", start), (Field + "txtDateEnd", end),
             (Field + "selectedForm", form.ToString()), (Field + "txtQAForm", "Report form"), (Field + "EvaluationType", "0"),
             (Field + "OptionString", $"AND (CI.GroupNum IN ({user.GroupNum}))"), (Field + "btnView", "View")
         };
@@ -252,7 +263,7 @@ public class ReportTests
             Assert.Contains("<th>pFormName</th><td>Report form</td>", answer);
             Assert.Equal(new[] { "Greeting?:4", "Closing?:1" }, Rows(answer).Select(r => r[11] + ":" + r[8]));
         }
-        var empty = await (await EvalViewAsync(site, user, form, "1", "1", true, (Field + "MinScore", "9"), (Field + "MaxScore", "10"))).Content.ReadAsStringAsync();
+        var empty = await (await EvalViewAsync(site, user, form, "1", "1", extra: new[] { (Field + "MinScore", "9"), (Field + "MaxScore", "10") })).Content.ReadAsStringAsync();
         Assert.Contains("No record found.", empty);
     }
 
@@ -262,10 +273,25 @@ public class ReportTests
         using var user = UserWithCalls();
         using var site = await Site.SignedInAsync(user);
         var form = await EvaluatedFormAsync(site, user);
-        var failed = await EvalViewAsync(site, user, form, "1", "1", dates: false);
+        var failed = await EvalViewAsync(site, user, form, "1", "1", end: "not a date");
         Assert.EndsWith("Default.aspx", Site.Location(failed));
         var answer = await (await EvalViewAsync(site, user, form, "1", "1")).Content.ReadAsStringAsync();
         Assert.Contains("<th>paramTotalScore</th><td>[Score: 5]</td>", answer);
+    }
+
+    [Fact]
+    public async Task EvaluationReport_WithADateLeftEmpty_IsNotLimitedOnThatSide()
+    {
+        using var user = UserWithCalls();
+        using var site = await Site.SignedInAsync(user);
+        var form = await EvaluatedFormAsync(site, user);
+        Db.Scalar("UPDATE Evaluations SET EndDay = '2026-06-15' WHERE SurveyID = $1", form);
+        foreach (var (start, end, shown) in new[] { ("", "", true), ("2026-01-01", "", true), ("", "2026-05-31", false) })
+        {
+            var answer = await EvalViewAsync(site, user, form, "1", "1", start, end);
+            Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
+            Assert.Equal(shown, (await answer.Content.ReadAsStringAsync()).Contains("<th>paramTotalScore</th><td>[Score: 5]</td>"));
+        }
     }
 
     [Fact]

@@ -30,6 +30,26 @@ public class RuleTests
 
         var missing = DateTimeHelper.GetMissingMonths(new DateTime(2025, 11, 20), new DateTime(2026, 2, 3), new[] { new DateTime(2025, 12, 31), new DateTime(2026, 2, 1) });
         Assert.Equal(new[] { new DateTime(2025, 11, 1), new DateTime(2026, 1, 1) }, missing);
+
+        Assert.Equal(3, DateTimeHelper.MonthsBetween(new DateTime(2025, 11, 20), new DateTime(2026, 2, 3)));
+        Assert.Equal(24, DateTimeHelper.MonthsBetween(new DateTime(2024, 1, 5), new DateTime(2026, 1, 5)));
+        Assert.Equal(new[] { new DateTime(2025, 12, 10), new DateTime(2026, 1, 1), new DateTime(2026, 2, 1) },
+            DateTimeHelper.GetMonthsBetweenTwoDates(new DateTime(2025, 12, 10), new DateTime(2026, 2, 5)));
+    }
+
+    [Fact]
+    public void EvalInfo_TotalsTheFirstEvaluationOfItsOwnList_WhateverAnotherRequestBuilds()
+    {
+        static void Row(long evaluation, double score) => new EvalInfo("agent", "group", "1", "desk", "scorer", evaluation, DateTime.Today, false, score, 5, 1, "q");
+        EvalInfo.TotalScore = 0;
+        EvalInfo.EvalId = 0;
+        Row(7, 2.5);
+        Row(7, 3);
+        var other = new Thread(() => { EvalInfo.TotalScore = 0; EvalInfo.EvalId = 0; Row(8, 1); });
+        other.Start();
+        other.Join();
+        Row(9, 4);
+        Assert.Equal(5.5, EvalInfo.TotalScore);
     }
 
     [Fact]

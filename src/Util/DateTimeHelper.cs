@@ -28,10 +28,7 @@ namespace PelviNix.Util
         /// <returns>The full months between highDate and lowDate.</returns>
         public static int MonthsBetween(DateTime lowDate, DateTime highDate)
         {
-            if (highDate.Month < lowDate.Month)
-                return 12 - (lowDate.Month) + highDate.Month;
-
-            return highDate.Month - lowDate.Month;
+            return (highDate.Year - lowDate.Year) * 12 + highDate.Month - lowDate.Month;
         }
 
         /// <summary>
@@ -137,7 +134,7 @@ namespace PelviNix.Util
             while (firstDate < toDate)
             {
 
-                if (lastDate.Month != firstDate.Month)
+                if (lastDate.Month != firstDate.Month || lastDate.Year != firstDate.Year)
                 {
                     lastDate = firstDate;
                     yield return lastDate;

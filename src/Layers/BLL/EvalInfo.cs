@@ -25,10 +25,12 @@ namespace PelviNix.Layers.BLL
 		public long QidIdx { get; set; }
 		public String QuestionIdx { get; set; }
 		/// <summary>
-		/// Both statics are shared by every instance and every request. Reset EvalId and TotalScore
-		/// to 0 before building a new list, or totals from an earlier list carry over.
+		/// Both statics are kept per thread, so each request builds its own list. Reset EvalId and
+		/// TotalScore to 0 before building a new list, or totals from an earlier list carry over.
 		/// </summary>
+		[ThreadStatic]
 		public static double TotalScore = 0;
+		[ThreadStatic]
 		public static long EvalId = 0;
 
 		#endregion

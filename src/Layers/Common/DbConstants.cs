@@ -46,16 +46,16 @@ namespace PelviNix.Layers.Common
 		public const string TimeStart = "AND SUBSTRING(CI.StartTime, 9, 14) BETWEEN '";
 		public const string DurationDefault = "AND CI.Duration > 0";
 		/// <summary>
-		/// Duration is in milliseconds, so 60000 is one minute. BETWEEN includes both ends, and a
-		/// value that falls between buckets, such as 3500, matches none of them.
+		/// Duration is in milliseconds, so 60000 is one minute. BETWEEN includes both ends, and each
+		/// bucket ends one millisecond before the next begins.
 		/// </summary>
-		public const string DurationLess4Sec = "AND CI.Duration BETWEEN 0 AND 3000";
-		public const string DurationBetween4And14Sec = "AND CI.Duration BETWEEN 4000 AND 14000";
-		public const string DurationBetween15And59Sec = "AND CI.Duration BETWEEN 15000 AND 59000";
-		public const string DurationBetween1And2Min = "AND CI.Duration BETWEEN 60000 AND 119000";
-		public const string DurationBetween2And5Min = "AND CI.Duration BETWEEN 120000 AND 299000";
-		public const string DurationBetween5And10Min = "AND CI.Duration BETWEEN 300000 AND 599000";
-		public const string DurationBetween10And30Min = "AND CI.Duration BETWEEN 600000 AND 1799000";
+		public const string DurationLess4Sec = "AND CI.Duration BETWEEN 0 AND 3999";
+		public const string DurationBetween4And14Sec = "AND CI.Duration BETWEEN 4000 AND 14999";
+		public const string DurationBetween15And59Sec = "AND CI.Duration BETWEEN 15000 AND 59999";
+		public const string DurationBetween1And2Min = "AND CI.Duration BETWEEN 60000 AND 119999";
+		public const string DurationBetween2And5Min = "AND CI.Duration BETWEEN 120000 AND 299999";
+		public const string DurationBetween5And10Min = "AND CI.Duration BETWEEN 300000 AND 599999";
+		public const string DurationBetween10And30Min = "AND CI.Duration BETWEEN 600000 AND 1799999";
 		/// <summary>
 		/// 86399000 is 23:59:59 expressed in milliseconds.
 		/// </summary>

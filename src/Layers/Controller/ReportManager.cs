@@ -465,13 +465,13 @@ namespace PelviNix.Layers.Controller
 
                 foreach (var month in groupByMonth)
                 {
-                    var sundayCallInMonth = calls.FirstOrDefault(d => d.DayOfWeek == DayOfWeek.Sunday && d.CallDate.Month == month.Key.Month);
-                    var mondayCallInMonth = calls.FirstOrDefault(d => d.DayOfWeek == DayOfWeek.Monday && d.CallDate.Month == month.Key.Month);
-                    var tuesdayCallInMonth = calls.FirstOrDefault(d => d.DayOfWeek == DayOfWeek.Tuesday && d.CallDate.Month == month.Key.Month);
-                    var wednesdayCallInMonth = calls.FirstOrDefault(d => d.DayOfWeek == DayOfWeek.Wednesday && d.CallDate.Month == month.Key.Month);
-                    var thursdayCallInMonth = calls.FirstOrDefault(d => d.DayOfWeek == DayOfWeek.Thursday && d.CallDate.Month == month.Key.Month);
-                    var fridayCallInMonth = calls.FirstOrDefault(d => d.DayOfWeek == DayOfWeek.Friday && d.CallDate.Month == month.Key.Month);
-                    var saturdayCallInMonth = calls.FirstOrDefault(d => d.DayOfWeek == DayOfWeek.Saturday && d.CallDate.Month == month.Key.Month);
+                    var sundayCallInMonth = calls.FirstOrDefault(d => d.DayOfWeek == DayOfWeek.Sunday && d.CallDate.Month == month.Key.Month && d.CallDate.Year == month.Key.Year);
+                    var mondayCallInMonth = calls.FirstOrDefault(d => d.DayOfWeek == DayOfWeek.Monday && d.CallDate.Month == month.Key.Month && d.CallDate.Year == month.Key.Year);
+                    var tuesdayCallInMonth = calls.FirstOrDefault(d => d.DayOfWeek == DayOfWeek.Tuesday && d.CallDate.Month == month.Key.Month && d.CallDate.Year == month.Key.Year);
+                    var wednesdayCallInMonth = calls.FirstOrDefault(d => d.DayOfWeek == DayOfWeek.Wednesday && d.CallDate.Month == month.Key.Month && d.CallDate.Year == month.Key.Year);
+                    var thursdayCallInMonth = calls.FirstOrDefault(d => d.DayOfWeek == DayOfWeek.Thursday && d.CallDate.Month == month.Key.Month && d.CallDate.Year == month.Key.Year);
+                    var fridayCallInMonth = calls.FirstOrDefault(d => d.DayOfWeek == DayOfWeek.Friday && d.CallDate.Month == month.Key.Month && d.CallDate.Year == month.Key.Year);
+                    var saturdayCallInMonth = calls.FirstOrDefault(d => d.DayOfWeek == DayOfWeek.Saturday && d.CallDate.Month == month.Key.Month && d.CallDate.Year == month.Key.Year);
 
                     if(sundayCallInMonth == null) filledInMissingDayOfWeek.Add(new CallInfo { Key = calls[0].Key, CallDate = month.Key.Date, DayOfWeek = DayOfWeek.Sunday});
                     if (mondayCallInMonth == null) filledInMissingDayOfWeek.Add(new CallInfo { Key = calls[0].Key, CallDate = month.Key.Date, DayOfWeek = DayOfWeek.Monday});
