@@ -30,6 +30,10 @@ namespace PelviNix
 					Response.Redirect("InvalidAccess.aspx", true);
 				}
 			}
+			catch (System.Threading.ThreadAbortException)
+			{
+				throw;
+			}
 			catch (Exception)
 			{
 				Response.Redirect("default.aspx", true);
@@ -181,8 +185,9 @@ namespace PelviNix
 					N.ChildNodes.Add(childNode);
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				ErrorHandler.WriteError(ex.Message);
 			}
 		}
 		#endregion

@@ -13,11 +13,6 @@ namespace PelviNix
 	{
 		#region Private Methods
 
-		/// <summary>
-		/// Static, so one count is shared by every user and request in the application.
-		/// SetTotalRowCount from one request replaces the value seen by all the others.
-		/// </summary>
-		private static int _totalRecordsCount;
 		protected void Page_Load(object sender, EventArgs e)
 		{
 			var usr = getUserProperties();
@@ -28,6 +23,10 @@ namespace PelviNix
 				{
 					Response.Redirect("InvalidAccess.aspx", true);
 				}
+			}
+			catch (System.Threading.ThreadAbortException)
+			{
+				throw;
 			}
 			catch (Exception)
 			{
@@ -94,14 +93,14 @@ namespace PelviNix
 		#region Public Methods
 
 		/// <summary>
-		/// Sets Total Row Count for Report Grid Paging
+		/// Sets Total Row Count for Report Grid Paging, kept in the user's session
 		/// </summary>
 		/// <param name="count">
 		/// The count.
 		/// </param>
 		public static void SetTotalRowCount(int count)
 		{
-			_totalRecordsCount = count;
+			HttpContext.Current.Session["CampaignList.TotalRecordsCount"] = count;
 		}
 
 		/// <summary>
@@ -112,7 +111,7 @@ namespace PelviNix
 		/// </returns>
 		public static int GetTotalRowCount()
 		{
-			return _totalRecordsCount;
+			return Convert.ToInt32(HttpContext.Current.Session["CampaignList.TotalRecordsCount"]);
 		}
 
 		#endregion

@@ -22,8 +22,6 @@ namespace PelviNix
         DataTable _tbl;
         DataColumn _col;
 
-        private static int _totalRecordsCount;
-
         protected void Page_Load(object sender, EventArgs e)
         {
             clsUsers oP = getUserProperties();
@@ -166,9 +164,9 @@ namespace PelviNix
                     N.ChildNodes.Add(newTreeNode);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                ErrorHandler.WriteError(ex.Message);
             }
         }
 
@@ -193,12 +191,12 @@ namespace PelviNix
 
         public static void SetTotalRowCount(int count)
         {
-            _totalRecordsCount = count;
+            HttpContext.Current.Session["Evalcompleted.TotalRecordsCount"] = count;
         }
 
         public static int GetTotalRowCount()
         {
-            return _totalRecordsCount;
+            return Convert.ToInt32(HttpContext.Current.Session["Evalcompleted.TotalRecordsCount"]);
         }
     }
 }

@@ -15,7 +15,6 @@ namespace PelviNix
 
         private DataTable _tbl;
         private DataColumn _col;
-        private static int _totalRecordsCount;
 
         #endregion Private Member
 
@@ -28,6 +27,10 @@ namespace PelviNix
             {
                 if (xUser.search != "1")
                     Response.Redirect("InvalidAccess.aspx", true);
+            }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
             }
             catch (Exception)
             {
@@ -177,20 +180,21 @@ namespace PelviNix
                     N.ChildNodes.Add(newNode);
                 }
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                ErrorHandler.WriteError(exception.Message);
             }
         }
 
 
         public static void SetTotalRowCount(int count)
         {
-            _totalRecordsCount = count;
+            HttpContext.Current.Session["Evaluation.TotalRecordsCount"] = count;
         }
 
         public static int GetTotalRowCount()
         {
-            return _totalRecordsCount;
+            return Convert.ToInt32(HttpContext.Current.Session["Evaluation.TotalRecordsCount"]);
         }
         #endregion Methods
     }

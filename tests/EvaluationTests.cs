@@ -177,8 +177,12 @@ public class EvaluationTests
         var first = await site.CallAsync("GetEvalList", EvalList(0, form, rows: 1));
         Assert.Equal(new[] { e1 }, Evaluations(first));
         Assert.Contains("total: '2'", first);
+        using (var otherSite = await Site.SignedInAsync(agent))
+            Assert.Contains("total: '1'", await otherSite.CallAsync("GetEvalList", EvalList(0, form, agent: agent.UserNum, rows: 1)));
         var next = EvalList(0, form, page: 2, rows: 1);
         next["EvaluationType"] = 0;
-        Assert.Equal(new[] { e2 }, Evaluations(await site.CallAsync("GetEvalListNextPage", next)));
+        var nextPage = await site.CallAsync("GetEvalListNextPage", next);
+        Assert.Equal(new[] { e2 }, Evaluations(nextPage));
+        Assert.Contains("total: '2'", nextPage);
     }
 }
