@@ -27,6 +27,10 @@ namespace PelviNix
                 ConnectionStringHelper.UserID = Layers.SiteCode.ClsConfig.GetDbUser();
                 ConnectionStringHelper.Password = Layers.SiteCode.ClsConfig.GetDbPassword();
             }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
+            }
             catch (Exception)
             {
                 Response.Redirect("default.aspx", true);
