@@ -85,8 +85,6 @@ namespace PelviNix
 
                 KeyValueConfigurationElement oUserText = oConfiguration.AppSettings.Settings["DBUser"];
 
-                KeyValueConfigurationElement oPasswordText = oConfiguration.AppSettings.Settings["DBPassword"];
-
 
                 if (oDebugLogEnabled != null) ddlDebugLog.SelectedIndex = ddlDebugLog.Items.IndexOf(ddlDebugLog.Items.FindByValue(ClsConfig.IsDebugLogEnabled()));
 
@@ -95,8 +93,6 @@ namespace PelviNix
 
                 if (oUserText != null) txtDBUser.Text = oUserText.Value;
                 var oMasterUserid = oConfiguration.AppSettings.Settings["MasterDBUser"];
-
-                var oMasterPassword = oConfiguration.AppSettings.Settings["MastyerDBPassword"];
 
                 if (oPageCount != null) txtPageCount.Text = oPageCount.Value;
                 if (oPages != null) ddlpages.SelectedIndex = ddlpages.Items.IndexOf(ddlpages.Items.FindByValue(ClsConfig.GetPages()));
