@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PelviNix.Layers.Common;
 using PelviNix.Layers.DAL;
 using PelviNix.Layers.Util;
 using PelviNix.Util;
@@ -145,22 +146,22 @@ namespace PelviNix.Layers.Controller
             }
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectYear))
-                reportRequest.QueryParameter.SelectYear = "SUBSTRING(CI.StartTime, 1, 4)";
+                reportRequest.QueryParameter.SelectYear = QueryConstants.SelectYear;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectMonth))
-                reportRequest.QueryParameter.SelectMonth = "SUBSTRING(CI.StartTime, 5, 2)";
+                reportRequest.QueryParameter.SelectMonth = QueryConstants.SelectMonth;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectDay))
-                reportRequest.QueryParameter.SelectDay = "SUBSTRING(CI.StartTime, 7, 2)";
+                reportRequest.QueryParameter.SelectDay = QueryConstants.SelectDay;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupYear))
-                reportRequest.QueryParameter.GroupYear = "SUBSTRING(CI.StartTime, 1, 4),";
+                reportRequest.QueryParameter.GroupYear = QueryConstants.GroupYear;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupMonth))
-                reportRequest.QueryParameter.GroupMonth = "SUBSTRING(CI.StartTime, 5, 2),";
+                reportRequest.QueryParameter.GroupMonth = QueryConstants.GroupMonth;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupDay))
-                reportRequest.QueryParameter.GroupDay = "SUBSTRING(CI.StartTime, 7, 2)";
+                reportRequest.QueryParameter.GroupDay = QueryConstants.GroupDay;
 
             reportRequest.QueryParameter.TimeRange = string.Empty;
             if (reportRequest.QueryParameter.TimeStart != "00:00:00" || reportRequest.QueryParameter.TimeEnd != "00:00:00")
@@ -170,13 +171,13 @@ namespace PelviNix.Layers.Controller
 
                 var timeEnd = reportRequest.QueryParameter.TimeEnd;
                 timeEnd = EscapeSqlLiteral(timeEnd.Replace(":", ""));
-                reportRequest.QueryParameter.TimeRange = "AND SUBSTRING(CI.StartTime, 9, 14) BETWEEN '" + timeStart + "' AND '" + timeEnd + "'";
+                reportRequest.QueryParameter.TimeRange = QueryConstants.TimeStart + timeStart + "' AND '" + timeEnd + "'";
             }
 
-            reportRequest.QueryParameter.Duration = "AND CI.Duration > 0";
+            reportRequest.QueryParameter.Duration = QueryConstants.DurationDefault;
             if (reportRequest.QueryParameter.DurationStart != "00:00:00" || reportRequest.QueryParameter.DurationEnd != "00:00:00")
             {
-                reportRequest.QueryParameter.Duration = "AND CI.Duration BETWEEN '" + Convert.ToDateTime(reportRequest.QueryParameter.DurationStart).TimeOfDay.TotalMilliseconds.ToString() + "' AND '" +
+                reportRequest.QueryParameter.Duration = QueryConstants.DurationBetween + Convert.ToDateTime(reportRequest.QueryParameter.DurationStart).TimeOfDay.TotalMilliseconds.ToString() + "' AND '" +
                     Convert.ToDateTime(reportRequest.QueryParameter.DurationEnd).TimeOfDay.TotalMilliseconds.ToString() + "'";
             }
 
@@ -184,7 +185,7 @@ namespace PelviNix.Layers.Controller
 
             if (reportRequest.QueryParameter.IsAniAli)
             {
-                reportRequest.QueryParameter.OptionString += " AND (CI.ANI_PH IS NOT NULL OR ANI_NAME IS NOT NULL OR ANI_DETAILS IS NOT NULL) ";
+                reportRequest.QueryParameter.OptionString += QueryConstants.WhereClauseAniali;
             }
 
             if (getByHour)
@@ -226,19 +227,19 @@ namespace PelviNix.Layers.Controller
             }
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectYear))
-                reportRequest.QueryParameter.SelectYear = "SUBSTRING(CI.StartTime, 1, 4)";
+                reportRequest.QueryParameter.SelectYear = QueryConstants.SelectYear;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectMonth))
-                reportRequest.QueryParameter.SelectMonth = "SUBSTRING(CI.StartTime, 5, 2)";
+                reportRequest.QueryParameter.SelectMonth = QueryConstants.SelectMonth;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectDay))
                 reportRequest.QueryParameter.SelectDay = "dbo.fn_getWeekDay(CI.StartTime)";
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupYear))
-                reportRequest.QueryParameter.GroupYear = "SUBSTRING(CI.StartTime, 1, 4),";
+                reportRequest.QueryParameter.GroupYear = QueryConstants.GroupYear;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupMonth))
-                reportRequest.QueryParameter.GroupMonth = "SUBSTRING(CI.StartTime, 5, 2),";
+                reportRequest.QueryParameter.GroupMonth = QueryConstants.GroupMonth;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupDay))
                 reportRequest.QueryParameter.GroupDay = "dbo.fn_getWeekDay(CI.StartTime)";
@@ -251,13 +252,13 @@ namespace PelviNix.Layers.Controller
 
                 var timeEnd = reportRequest.QueryParameter.TimeEnd;
                 timeEnd = EscapeSqlLiteral(timeEnd.Replace(":", ""));
-                reportRequest.QueryParameter.TimeRange = "AND SUBSTRING(CI.StartTime, 9, 14) BETWEEN '" + timeStart + "' AND '" + timeEnd + "'";
+                reportRequest.QueryParameter.TimeRange = QueryConstants.TimeStart + timeStart + "' AND '" + timeEnd + "'";
             }
 
-            reportRequest.QueryParameter.Duration = "AND CI.Duration > 0";
+            reportRequest.QueryParameter.Duration = QueryConstants.DurationDefault;
             if (reportRequest.QueryParameter.DurationStart != "00:00:00" || reportRequest.QueryParameter.DurationEnd != "00:00:00")
             {
-                reportRequest.QueryParameter.Duration = "AND CI.Duration BETWEEN '" + Convert.ToDateTime(reportRequest.QueryParameter.DurationStart).TimeOfDay.TotalMilliseconds.ToString() + "' AND '" +
+                reportRequest.QueryParameter.Duration = QueryConstants.DurationBetween + Convert.ToDateTime(reportRequest.QueryParameter.DurationStart).TimeOfDay.TotalMilliseconds.ToString() + "' AND '" +
                     Convert.ToDateTime(reportRequest.QueryParameter.DurationEnd).TimeOfDay.TotalMilliseconds.ToString() + "'";
             }
 
@@ -265,7 +266,7 @@ namespace PelviNix.Layers.Controller
 
             if (reportRequest.QueryParameter.IsAniAli)
             {
-                reportRequest.QueryParameter.OptionString += " AND (CI.ANI_PH IS NOT NULL OR ANI_NAME IS NOT NULL OR ANI_DETAILS IS NOT NULL) ";
+                reportRequest.QueryParameter.OptionString += QueryConstants.WhereClauseAniali;
             }
 
             totalCalls = new CallInfoDAL().GetSearchResultsMonthDayOfWeek(reportRequest);
@@ -301,19 +302,19 @@ namespace PelviNix.Layers.Controller
             }
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectYear))
-                reportRequest.QueryParameter.SelectYear = "SUBSTRING(CI.StartTime, 1, 4)";
+                reportRequest.QueryParameter.SelectYear = QueryConstants.SelectYear;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectMonth))
-                reportRequest.QueryParameter.SelectMonth = "SUBSTRING(CI.StartTime, 5, 2)";
+                reportRequest.QueryParameter.SelectMonth = QueryConstants.SelectMonth;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectDay))
                 reportRequest.QueryParameter.SelectDay = "'0'";
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupYear))
-                    reportRequest.QueryParameter.GroupYear = "SUBSTRING(CI.StartTime, 1, 4),";
+                    reportRequest.QueryParameter.GroupYear = QueryConstants.GroupYear;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupMonth))
-                reportRequest.QueryParameter.GroupMonth = "SUBSTRING(CI.StartTime, 5, 2),".Remove("SUBSTRING(CI.StartTime, 5, 2),".Length -1);
+                reportRequest.QueryParameter.GroupMonth = QueryConstants.GroupMonth.Remove(QueryConstants.GroupMonth.Length -1);
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupDay))
                 reportRequest.QueryParameter.GroupDay = string.Empty;
@@ -326,13 +327,13 @@ namespace PelviNix.Layers.Controller
 
                 var timeEnd = reportRequest.QueryParameter.TimeEnd;
                 timeEnd = EscapeSqlLiteral(timeEnd.Replace(":", ""));
-                reportRequest.QueryParameter.TimeRange = "AND SUBSTRING(CI.StartTime, 9, 14) BETWEEN '" + timeStart + "' AND '" + timeEnd + "'";
+                reportRequest.QueryParameter.TimeRange = QueryConstants.TimeStart + timeStart + "' AND '" + timeEnd + "'";
             }
 
-            reportRequest.QueryParameter.Duration = "AND CI.Duration > 0";
+            reportRequest.QueryParameter.Duration = QueryConstants.DurationDefault;
             if (reportRequest.QueryParameter.DurationStart != "00:00:00" || reportRequest.QueryParameter.DurationEnd != "00:00:00")
             {
-                reportRequest.QueryParameter.Duration = "AND CI.Duration BETWEEN '" + Convert.ToDateTime(reportRequest.QueryParameter.DurationStart).TimeOfDay.TotalMilliseconds.ToString() + "' AND '" +
+                reportRequest.QueryParameter.Duration = QueryConstants.DurationBetween + Convert.ToDateTime(reportRequest.QueryParameter.DurationStart).TimeOfDay.TotalMilliseconds.ToString() + "' AND '" +
                     Convert.ToDateTime(reportRequest.QueryParameter.DurationEnd).TimeOfDay.TotalMilliseconds.ToString() + "'";
             }
 
@@ -340,7 +341,7 @@ namespace PelviNix.Layers.Controller
 
             if (reportRequest.QueryParameter.IsAniAli)
             {
-                reportRequest.QueryParameter.OptionString += " AND (CI.ANI_PH IS NOT NULL OR ANI_NAME IS NOT NULL OR ANI_DETAILS IS NOT NULL) ";
+                reportRequest.QueryParameter.OptionString += QueryConstants.WhereClauseAniali;
             }
 
             totalCalls = new CallInfoDAL().GetSearchResults(reportRequest);
@@ -401,13 +402,13 @@ namespace PelviNix.Layers.Controller
 
                 var timeEnd = reportRequest.QueryParameter.TimeEnd;
                 timeEnd = EscapeSqlLiteral(timeEnd.Replace(":", ""));
-                reportRequest.QueryParameter.TimeRange = "AND SUBSTRING(CI.StartTime, 9, 14) BETWEEN '" + timeStart + "' AND '" + timeEnd + "'";
+                reportRequest.QueryParameter.TimeRange = QueryConstants.TimeStart + timeStart + "' AND '" + timeEnd + "'";
             }
 
-            reportRequest.QueryParameter.Duration = "AND CI.Duration > 0";
+            reportRequest.QueryParameter.Duration = QueryConstants.DurationDefault;
             if (reportRequest.QueryParameter.DurationStart != "00:00:00" || reportRequest.QueryParameter.DurationEnd != "00:00:00")
             {
-                reportRequest.QueryParameter.Duration = "AND CI.Duration BETWEEN '" + Convert.ToDateTime(reportRequest.QueryParameter.DurationStart).TimeOfDay.TotalMilliseconds.ToString() + "' AND '" +
+                reportRequest.QueryParameter.Duration = QueryConstants.DurationBetween + Convert.ToDateTime(reportRequest.QueryParameter.DurationStart).TimeOfDay.TotalMilliseconds.ToString() + "' AND '" +
                     Convert.ToDateTime(reportRequest.QueryParameter.DurationEnd).TimeOfDay.TotalMilliseconds.ToString() + "'";
             }
 
@@ -415,7 +416,7 @@ namespace PelviNix.Layers.Controller
 
             if (reportRequest.QueryParameter.IsAniAli)
             {
-                reportRequest.QueryParameter.OptionString += " AND (CI.ANI_PH IS NOT NULL OR ANI_NAME IS NOT NULL OR ANI_DETAILS IS NOT NULL) ";
+                reportRequest.QueryParameter.OptionString += QueryConstants.WhereClauseAniali;
             }
 
             totalCalls = new CallInfoDAL().GetSearchResultsDayOfWeek(reportRequest);
@@ -578,22 +579,22 @@ namespace PelviNix.Layers.Controller
             }
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectYear))
-                reportRequest.QueryParameter.SelectYear = "SUBSTRING(CI.StartTime, 1, 4)";
+                reportRequest.QueryParameter.SelectYear = QueryConstants.SelectYear;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectMonth))
-                reportRequest.QueryParameter.SelectMonth = "SUBSTRING(CI.StartTime, 5, 2)";
+                reportRequest.QueryParameter.SelectMonth = QueryConstants.SelectMonth;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectDay))
-                reportRequest.QueryParameter.SelectDay = "SUBSTRING(CI.StartTime, 7, 2)";
+                reportRequest.QueryParameter.SelectDay = QueryConstants.SelectDay;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupYear))
-                reportRequest.QueryParameter.GroupYear = "SUBSTRING(CI.StartTime, 1, 4),";
+                reportRequest.QueryParameter.GroupYear = QueryConstants.GroupYear;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupMonth))
-                reportRequest.QueryParameter.GroupMonth = "SUBSTRING(CI.StartTime, 5, 2),";
+                reportRequest.QueryParameter.GroupMonth = QueryConstants.GroupMonth;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupDay))
-                reportRequest.QueryParameter.GroupDay = "SUBSTRING(CI.StartTime, 7, 2)";
+                reportRequest.QueryParameter.GroupDay = QueryConstants.GroupDay;
 
             reportRequest.QueryParameter.TimeRange = string.Empty;
             if (reportRequest.QueryParameter.TimeStart != "00:00:00" || reportRequest.QueryParameter.TimeEnd != "00:00:00")
@@ -603,13 +604,13 @@ namespace PelviNix.Layers.Controller
 
                 var timeEnd = reportRequest.QueryParameter.TimeEnd;
                 timeEnd = EscapeSqlLiteral(timeEnd.Replace(":", ""));
-                reportRequest.QueryParameter.TimeRange = "AND SUBSTRING(CI.StartTime, 9, 14) BETWEEN '" + timeStart + "' AND '" + timeEnd + "'";
+                reportRequest.QueryParameter.TimeRange = QueryConstants.TimeStart + timeStart + "' AND '" + timeEnd + "'";
             }
 
-            reportRequest.QueryParameter.Duration = "AND CI.Duration > 0";
+            reportRequest.QueryParameter.Duration = QueryConstants.DurationDefault;
             if (reportRequest.QueryParameter.DurationStart != "00:00:00" || reportRequest.QueryParameter.DurationEnd != "00:00:00")
             {
-                reportRequest.QueryParameter.Duration = "AND CI.Duration BETWEEN '" + Convert.ToDateTime(reportRequest.QueryParameter.DurationStart).TimeOfDay.TotalMilliseconds.ToString() + "' AND '" +
+                reportRequest.QueryParameter.Duration = QueryConstants.DurationBetween + Convert.ToDateTime(reportRequest.QueryParameter.DurationStart).TimeOfDay.TotalMilliseconds.ToString() + "' AND '" +
                     Convert.ToDateTime(reportRequest.QueryParameter.DurationEnd).TimeOfDay.TotalMilliseconds.ToString() + "'";
             }
 
@@ -741,19 +742,19 @@ namespace PelviNix.Layers.Controller
             }
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectYear))
-                reportRequest.QueryParameter.SelectYear = "SUBSTRING(CI.StartTime, 1, 4)";
+                reportRequest.QueryParameter.SelectYear = QueryConstants.SelectYear;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectMonth))
-                reportRequest.QueryParameter.SelectMonth = "SUBSTRING(CI.StartTime, 5, 2)";
+                reportRequest.QueryParameter.SelectMonth = QueryConstants.SelectMonth;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectDay))
                 reportRequest.QueryParameter.SelectDay = "dbo.fn_getWeekDay(CI.StartTime)";
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupYear))
-                reportRequest.QueryParameter.GroupYear = "SUBSTRING(CI.StartTime, 1, 4),";
+                reportRequest.QueryParameter.GroupYear = QueryConstants.GroupYear;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupMonth))
-                reportRequest.QueryParameter.GroupMonth = "SUBSTRING(CI.StartTime, 5, 2),";
+                reportRequest.QueryParameter.GroupMonth = QueryConstants.GroupMonth;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupDay))
                 reportRequest.QueryParameter.GroupDay = "dbo.fn_getWeekDay(CI.StartTime)";
@@ -766,13 +767,13 @@ namespace PelviNix.Layers.Controller
 
                 var timeEnd = reportRequest.QueryParameter.TimeEnd;
                 timeEnd = EscapeSqlLiteral(timeEnd.Replace(":", ""));
-                reportRequest.QueryParameter.TimeRange = "AND SUBSTRING(CI.StartTime, 9, 14) BETWEEN '" + timeStart + "' AND '" + timeEnd + "'";
+                reportRequest.QueryParameter.TimeRange = QueryConstants.TimeStart + timeStart + "' AND '" + timeEnd + "'";
             }
 
-            reportRequest.QueryParameter.Duration = "AND CI.Duration > 0";
+            reportRequest.QueryParameter.Duration = QueryConstants.DurationDefault;
             if (reportRequest.QueryParameter.DurationStart != "00:00:00" || reportRequest.QueryParameter.DurationEnd != "00:00:00")
             {
-                reportRequest.QueryParameter.Duration = "AND CI.Duration BETWEEN '" + Convert.ToDateTime(reportRequest.QueryParameter.DurationStart).TimeOfDay.TotalMilliseconds.ToString() + "' AND '" +
+                reportRequest.QueryParameter.Duration = QueryConstants.DurationBetween + Convert.ToDateTime(reportRequest.QueryParameter.DurationStart).TimeOfDay.TotalMilliseconds.ToString() + "' AND '" +
                     Convert.ToDateTime(reportRequest.QueryParameter.DurationEnd).TimeOfDay.TotalMilliseconds.ToString() + "'";
             }
 
@@ -899,19 +900,19 @@ namespace PelviNix.Layers.Controller
             }
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectYear))
-                reportRequest.QueryParameter.SelectYear = "SUBSTRING(CI.StartTime, 1, 4)";
+                reportRequest.QueryParameter.SelectYear = QueryConstants.SelectYear;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectMonth))
-                reportRequest.QueryParameter.SelectMonth = "SUBSTRING(CI.StartTime, 5, 2)";
+                reportRequest.QueryParameter.SelectMonth = QueryConstants.SelectMonth;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.SelectDay))
                 reportRequest.QueryParameter.SelectDay = "'0'";
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupYear))
-                reportRequest.QueryParameter.GroupYear = "SUBSTRING(CI.StartTime, 1, 4),";
+                reportRequest.QueryParameter.GroupYear = QueryConstants.GroupYear;
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupMonth))
-                reportRequest.QueryParameter.GroupMonth = "SUBSTRING(CI.StartTime, 5, 2),".Remove("SUBSTRING(CI.StartTime, 5, 2),".Length - 1);
+                reportRequest.QueryParameter.GroupMonth = QueryConstants.GroupMonth.Remove(QueryConstants.GroupMonth.Length - 1);
 
             if (string.IsNullOrEmpty(reportRequest.QueryParameter.GroupDay))
                 reportRequest.QueryParameter.GroupDay = string.Empty;
@@ -924,13 +925,13 @@ namespace PelviNix.Layers.Controller
 
                 var timeEnd = reportRequest.QueryParameter.TimeEnd;
                 timeEnd = EscapeSqlLiteral(timeEnd.Replace(":", ""));
-                reportRequest.QueryParameter.TimeRange = "AND SUBSTRING(CI.StartTime, 9, 14) BETWEEN '" + timeStart + "' AND '" + timeEnd + "'";
+                reportRequest.QueryParameter.TimeRange = QueryConstants.TimeStart + timeStart + "' AND '" + timeEnd + "'";
             }
 
-            reportRequest.QueryParameter.Duration = "AND CI.Duration > 0";
+            reportRequest.QueryParameter.Duration = QueryConstants.DurationDefault;
             if (reportRequest.QueryParameter.DurationStart != "00:00:00" || reportRequest.QueryParameter.DurationEnd != "00:00:00")
             {
-                reportRequest.QueryParameter.Duration = "AND CI.Duration BETWEEN '" + Convert.ToDateTime(reportRequest.QueryParameter.DurationStart).TimeOfDay.TotalMilliseconds.ToString() + "' AND '" +
+                reportRequest.QueryParameter.Duration = QueryConstants.DurationBetween + Convert.ToDateTime(reportRequest.QueryParameter.DurationStart).TimeOfDay.TotalMilliseconds.ToString() + "' AND '" +
                     Convert.ToDateTime(reportRequest.QueryParameter.DurationEnd).TimeOfDay.TotalMilliseconds.ToString() + "'";
             }
 
@@ -1081,13 +1082,13 @@ namespace PelviNix.Layers.Controller
 
                 var timeEnd = reportRequest.QueryParameter.TimeEnd;
                 timeEnd = EscapeSqlLiteral(timeEnd.Replace(":", ""));
-                reportRequest.QueryParameter.TimeRange = "AND SUBSTRING(CI.StartTime, 9, 14) BETWEEN '" + timeStart + "' AND '" + timeEnd + "'";
+                reportRequest.QueryParameter.TimeRange = QueryConstants.TimeStart + timeStart + "' AND '" + timeEnd + "'";
             }
 
-            reportRequest.QueryParameter.Duration = "AND CI.Duration > 0";
+            reportRequest.QueryParameter.Duration = QueryConstants.DurationDefault;
             if (reportRequest.QueryParameter.DurationStart != "00:00:00" || reportRequest.QueryParameter.DurationEnd != "00:00:00")
             {
-                reportRequest.QueryParameter.Duration = "AND CI.Duration BETWEEN '" + Convert.ToDateTime(reportRequest.QueryParameter.DurationStart).TimeOfDay.TotalMilliseconds.ToString() + "' AND '" +
+                reportRequest.QueryParameter.Duration = QueryConstants.DurationBetween + Convert.ToDateTime(reportRequest.QueryParameter.DurationStart).TimeOfDay.TotalMilliseconds.ToString() + "' AND '" +
                     Convert.ToDateTime(reportRequest.QueryParameter.DurationEnd).TimeOfDay.TotalMilliseconds.ToString() + "'";
             }
 

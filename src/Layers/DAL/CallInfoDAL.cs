@@ -5,6 +5,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Globalization;
 using PelviNix.Layers.BLL;
+using PelviNix.Layers.Common;
 
 namespace PelviNix.Layers.DAL
 {
@@ -25,7 +26,7 @@ namespace PelviNix.Layers.DAL
         {
             SqlConnection connection = DALUtil.GetConnection();
             SqlCommand command = new SqlCommand
-                                          ("sp_GetReport", connection);
+                                          (DbConstants.SearchResultExcelGetall, connection);
              command.CommandType = CommandType.StoredProcedure;
              // AddWithValue infers each SQL type from the property's runtime type. A property that
              // is null, rather than DBNull.Value, is left out of the call, so the procedure must
@@ -85,7 +86,7 @@ namespace PelviNix.Layers.DAL
         public List<CallInfoDetail> GetDetailSearchResults(ReportRequest reportRequest)
         {
             SqlConnection connection = DALUtil.GetConnection();
-            SqlCommand command = new SqlCommand("sp_GetDetailReport", connection);
+            SqlCommand command = new SqlCommand(DbConstants.SearchResultCalldetailsGetall, connection);
             command.CommandType = CommandType.StoredProcedure;
             command.Parameters.AddWithValue("@selectKey", reportRequest.QueryParameter.SelectKey);
             command.Parameters.AddWithValue("@selectDay", reportRequest.QueryParameter.SelectDay);
@@ -139,7 +140,7 @@ namespace PelviNix.Layers.DAL
         public List<CustomReportDetail> GetCustomReportDetailSearchResults(ReportRequest reportRequest)
         {
             SqlConnection connection = DALUtil.GetConnection();
-            SqlCommand command = new SqlCommand("sp_CustomReports", connection);
+            SqlCommand command = new SqlCommand(DbConstants.SearchResultCustomcalldetailsGetall, connection);
             command.CommandType = CommandType.StoredProcedure;
             command.Parameters.AddWithValue("@FromDate", reportRequest.QueryParameter.FromDate);
             command.Parameters.AddWithValue("@ToDate", reportRequest.QueryParameter.ToDate);
@@ -194,7 +195,7 @@ namespace PelviNix.Layers.DAL
         public ReportResponse GetCallSearchResults(ReportRequest reportRequest)
         {
             SqlConnection connection = DALUtil.GetConnection();
-            SqlCommand command = new SqlCommand("sp_GetReport", connection);
+            SqlCommand command = new SqlCommand(DbConstants.SearchResultExcelGetall, connection);
             command.CommandType = CommandType.StoredProcedure;
             command.Parameters.AddWithValue("@selectKey", reportRequest.QueryParameter.SelectKey);
             command.Parameters.AddWithValue("@selectYear", reportRequest.QueryParameter.SelectYear);
@@ -275,7 +276,7 @@ namespace PelviNix.Layers.DAL
         {
             SqlConnection connection = DALUtil.GetConnection();
             SqlCommand command = new SqlCommand
-                                          ("sp_GetReport", connection);
+                                          (DbConstants.SearchResultExcelGetall, connection);
             command.CommandType = CommandType.StoredProcedure;
             command.Parameters.AddWithValue("@selectKey", reportRequest.QueryParameter.SelectKey);
             command.Parameters.AddWithValue("@selectYear", reportRequest.QueryParameter.SelectYear);
@@ -332,7 +333,7 @@ namespace PelviNix.Layers.DAL
         {
             SqlConnection connection = DALUtil.GetConnection();
             SqlCommand command = new SqlCommand
-                                          ("sp_GetReport", connection);
+                                          (DbConstants.SearchResultExcelGetall, connection);
             command.CommandType = CommandType.StoredProcedure;
             command.Parameters.AddWithValue("@selectKey", reportRequest.QueryParameter.SelectKey);
             command.Parameters.AddWithValue("@selectYear", reportRequest.QueryParameter.SelectYear);
@@ -387,7 +388,7 @@ namespace PelviNix.Layers.DAL
         {
             SqlConnection connection = DALUtil.GetConnection();
             SqlCommand command = new SqlCommand
-                                          ("sp_GetHourlyReport", connection);
+                                          (DbConstants.SearchResultHourGetall, connection);
             command.CommandType = CommandType.StoredProcedure;
             command.Parameters.AddWithValue("@selectKey", reportRequest.QueryParameter.SelectKey);
             command.Parameters.AddWithValue("@selectYear", reportRequest.QueryParameter.SelectYear);
@@ -441,7 +442,7 @@ namespace PelviNix.Layers.DAL
             try
             {
                 SqlConnection connection = DALUtil.GetConnection();
-                SqlCommand command = new SqlCommand("sp_GetCallsFromAllDatabases", connection);
+                SqlCommand command = new SqlCommand(DbConstants.CollectDataFromLinkedDatabases, connection);
                 command.CommandType = CommandType.StoredProcedure;
                 // The dates travel as strings, so their parsing is left to the procedure and the
                 // caller's format must suit it.
@@ -474,7 +475,7 @@ namespace PelviNix.Layers.DAL
         public List<EvalInfo> GetEvalReport(string startDate, string endDate, int SurveyFormId, string EvaluationType, int MinScore, int MaxScore, string userNum, string optionStr)
         {
             SqlConnection connection = DALUtil.GetConnection();
-            SqlCommand command = new SqlCommand("sp_GetEvalReport", connection);
+            SqlCommand command = new SqlCommand(DbConstants.SearchResultGetEvalReports, connection);
             command.CommandType = CommandType.StoredProcedure;
             // Every call sends the same fixed @BUF_Name value, whatever the other arguments.
             command.Parameters.AddWithValue("@BUF_Name", "TestBuffer");

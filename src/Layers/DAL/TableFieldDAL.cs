@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Web;
 using PelviNix.Layers.BLL;
+using PelviNix.Layers.Common;
 
 namespace PelviNix.Layers.DAL
 {
@@ -13,7 +14,7 @@ namespace PelviNix.Layers.DAL
         public List<TableField> GetTableFields(string charSet, int viewID)
         {
             SqlConnection conn = DALUtil.GetConnection();
-            SqlCommand cmd = new SqlCommand("GetSearchFieldsHead", conn);
+            SqlCommand cmd = new SqlCommand(DbConstants.TableFieldsheadGetall, conn);
             cmd.CommandType = CommandType.StoredProcedure;
             cmd.Parameters.AddWithValue("@CharSet", charSet);
             cmd.Parameters.AddWithValue("@ViewID", viewID);
