@@ -190,7 +190,7 @@ namespace PelviNix
                 {
                     _users.isSuperAdmin = "false";
                     _users.Depth = Convert.ToString(dr["Depth"]);
-                    _users.Emai = Convert.ToString(dr["Email"]);
+                    _users.Email = Convert.ToString(dr["Email"]);
                     _users.EvalReports = Convert.ToString(dr["EvalReports"]);
                     _users.Evaluation = Convert.ToString(dr["Evaluation"]);
                     _users.GroupNum = Convert.ToString(dr["GroupNum"]);

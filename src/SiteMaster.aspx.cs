@@ -104,7 +104,7 @@ namespace PelviNix
             {
                 clsUsers clsUsers = GetUserProperties();
                 txtUserType.Value = clsUsers.UserType;
-                txtSaveCall.Value = clsUsers.Emai;
+                txtSaveCall.Value = clsUsers.Email;
 
                 if (IsPostBack) return;
                 if (Request.Cookies["aslogger"] != null)

@@ -26,14 +26,11 @@ namespace PelviNix.Layers.SiteCode
             get { return _Depth; }
             set { _Depth = value; }
         }
-        /// <summary>
-        /// The property is named Emai, and renaming it breaks any code that refers to that name.
-        /// </summary>
-        string _Emai;
-        public string Emai
+        string _Email;
+        public string Email
         {
-            get { return _Emai; }
-            set { _Emai = value; }
+            get { return _Email; }
+            set { _Email = value; }
         }
         string _EvalReports;
         public string EvalReports
