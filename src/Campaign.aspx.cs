@@ -150,14 +150,14 @@ namespace PelviNix
 				// part, Param1, is what gets matched against ParentGroupID.
 				string[] groupAttributes = N.Value.Split(':');
 
-				string g = Convert.ToString(groupAttributes[0]);
+				string parentGroupId = groupAttributes[0];
 
 				DataRow newrow;
 				foreach (DataRow dr in _tbl.Rows)
 				{
 					// Rows that name themselves as their own parent are skipped. Otherwise the
 					// recursion on such a group would never end.
-					if ((dr["ParentGroupID"].ToString() == g) && (dr["ParentGroupID"].ToString() != dr["GroupID"].ToString()))
+					if ((dr["ParentGroupID"].ToString() == parentGroupId) && (dr["ParentGroupID"].ToString() != dr["GroupID"].ToString()))
 					{
 						newrow = table.NewRow();
 						newrow["GroupID"] = dr["GroupID"].ToString();

@@ -82,9 +82,9 @@ namespace PelviNix
         {
             if (HttpContext.Current.Session["Users"] != null)
             {
-                var utConfiger = HttpContext.Current.Session["Users"] as Layers.SiteCode.clsUsers;
-                if (utConfiger != null)
-                    return Convert.ToInt16(utConfiger.UserType);
+                var users = HttpContext.Current.Session["Users"] as Layers.SiteCode.clsUsers;
+                if (users != null)
+                    return Convert.ToInt16(users.UserType);
             }
             {
                 HttpContext.Current.Response.Redirect("Default.aspx", true);
@@ -198,8 +198,8 @@ namespace PelviNix
 
         public void LoadRequiredReport()
         {
-            var ReportTypeInt = ReportType.SelectedValue;
-            var ReportByInt = ReportBy.SelectedValue;
+            var reportTypeValue = ReportType.SelectedValue;
+            var reportByValue = ReportBy.SelectedValue;
             string stDateStart = "";
 
             stDateStart = (txtDateStart.Text == "") ? "" : Convert.ToDateTime(txtDateStart.Text).ToString("yyyyMMdd");
@@ -234,11 +234,11 @@ namespace PelviNix
             {
                 IDGridReportViewer.Visible = true;
                 IDDivMsg.Visible = false;
-                switch (ReportTypeInt)
+                switch (reportTypeValue)
                 {
                     case ("1"):
                         {
-                            switch (ReportByInt)
+                            switch (reportByValue)
                             {
                                 case ("1"):
                                     {
@@ -266,7 +266,7 @@ namespace PelviNix
                         }
                     case ("2"):
                         {
-                            switch (ReportByInt)
+                            switch (reportByValue)
                             {
                                 case ("1"):
                                     {
@@ -294,7 +294,7 @@ namespace PelviNix
                         }
                     case ("3"):
                         {
-                            switch (ReportByInt)
+                            switch (reportByValue)
                             {
                                 case ("1"):
                                     {
@@ -344,8 +344,8 @@ namespace PelviNix
             var pUserName = new Microsoft.Reporting.WebForms.ReportParameter("pFormName", txtQAForm.Value);
 
             var paramTotalScore = new Microsoft.Reporting.WebForms.ReportParameter("paramTotalScore", ("[Score: " + totalScore + "]"));
-            var atPara = new Microsoft.Reporting.WebForms.ReportParameter[] { pFromDate, pToDate, pUserName, paramTotalScore };
-            IDGridReportViewer.LocalReport.SetParameters(atPara);
+            var reportParameters = new Microsoft.Reporting.WebForms.ReportParameter[] { pFromDate, pToDate, pUserName, paramTotalScore };
+            IDGridReportViewer.LocalReport.SetParameters(reportParameters);
         }
     }
 }

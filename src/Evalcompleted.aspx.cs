@@ -24,10 +24,10 @@ namespace PelviNix
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            clsUsers oP = getUserProperties();
+            clsUsers user = getUserProperties();
             try
             {
-                if (oP.search != "1")
+                if (user.search != "1")
                 {
                     Response.Redirect("InvalidAccess.aspx", true);
                 }
@@ -44,7 +44,7 @@ namespace PelviNix
             UsersTree.Attributes.Add("onclick", "OnTreeClick(event)");
 
             txtRowCount.Value = ClsConfig.GetPagesCount();
-            ttHiddenUIDX.Value = oP.UserNum;
+            ttHiddenUIDX.Value = user.UserNum;
 
             if (Request.IsAuthenticated)
             {
@@ -53,11 +53,11 @@ namespace PelviNix
                     if (!Page.IsPostBack)
                     {
                         this.GetUsersTree(0);
-                        TreeNode TreeNode = new TreeNode();
-                        TreeNode.Text = "Parent";
-                        TreeNode.Value = "1000::1";
-                        this.initTreeView(TreeNode);
-                        this.UsersTree.Nodes.Add(TreeNode);
+                        TreeNode parentNode = new TreeNode();
+                        parentNode.Text = "Parent";
+                        parentNode.Value = "1000::1";
+                        this.initTreeView(parentNode);
+                        this.UsersTree.Nodes.Add(parentNode);
                         this.UsersTree.ExpandAll();
                         this.upd1.Update();
                     }
@@ -74,28 +74,28 @@ namespace PelviNix
         // 유동적으로 변경하실수 있습니다. 
         private static clsUsers getUserProperties()
         {
-            clsUsers oP = new clsUsers();
+            clsUsers user = new clsUsers();
 
             if (HttpContext.Current.Session["Users"] != null)
             {
-                oP = HttpContext.Current.Session["Users"] as clsUsers;
-                if (oP == null)
+                user = HttpContext.Current.Session["Users"] as clsUsers;
+                if (user == null)
                     HttpContext.Current.Response.Redirect("Default.aspx", true);
             }
             else
             {
                 HttpContext.Current.Response.Redirect("Default.aspx", true);
             }
-            return oP;
+            return user;
         }
 
         public static int getUsertype()
         {
             if (HttpContext.Current.Session["Users"] != null)
             {
-                clsUsers oP = HttpContext.Current.Session["Users"] as clsUsers;
-                if (oP != null)
-                    return Convert.ToInt16(oP.UserType);
+                clsUsers user = HttpContext.Current.Session["Users"] as clsUsers;
+                if (user != null)
+                    return Convert.ToInt16(user.UserType);
             }
 
             HttpContext.Current.Response.Redirect("Default.aspx", true);
@@ -107,8 +107,8 @@ namespace PelviNix
         {
             try
             {
-                clsUsers oP = getUserProperties();
-                DataSet ds = ClsDao.GetusersTree(Convert.ToInt64(oP.UserNum), 5, 1, Type);
+                clsUsers user = getUserProperties();
+                DataSet ds = ClsDao.GetusersTree(Convert.ToInt64(user.UserNum), 5, 1, Type);
                 this._tbl = ds.Tables[0];
             }
             catch (Exception ex)
@@ -135,8 +135,8 @@ namespace PelviNix
                 this._col = new DataColumn("Param2");
                 newTbl.Columns.Add(this._col);
                 newTbl.AcceptChanges();
-                string[] arrVl = N.Value.Split(':');
-                string ParentGroupID = Convert.ToString(arrVl[0]);
+                string[] nodeValues = N.Value.Split(':');
+                string ParentGroupID = Convert.ToString(nodeValues[0]);
                 foreach (DataRow _dr in this._tbl.Rows)
                 {
                     if ((_dr["ParentGroupID"].ToString() == ParentGroupID) && (_dr["ParentGroupID"].ToString() != _dr["GroupID"].ToString()))
@@ -176,11 +176,11 @@ namespace PelviNix
             {
                 this.UsersTree.Nodes.Clear();
                 this.GetUsersTree(Convert.ToInt16(ddlFilterUserTree.SelectedValue));
-                TreeNode TreeNode = new TreeNode();
-                TreeNode.Text = "Parent";
-                TreeNode.Value = "1000::1";
-                this.initTreeView(TreeNode);
-                this.UsersTree.Nodes.Add(TreeNode);
+                TreeNode parentNode = new TreeNode();
+                parentNode.Text = "Parent";
+                parentNode.Value = "1000::1";
+                this.initTreeView(parentNode);
+                this.UsersTree.Nodes.Add(parentNode);
                 this.UsersTree.ExpandAll();
             }
             catch (Exception ex)

@@ -155,7 +155,7 @@ namespace PelviNix
             try
             {
                 var lnkbtnFileLocation = grvLogFiles.Rows[e.NewEditIndex].FindControl("lnkDownLoadFile") as LinkButton;
-                string locFileLocation = string.Empty;
+                string locFileContent = string.Empty;
                 if (lnkbtnFileLocation != null)
                 {
                     var logFilePath = GetLogFilePath(lnkbtnFileLocation.Text);
@@ -165,12 +165,12 @@ namespace PelviNix
                         {
                             do
                             {
-                                locFileLocation = locFileLocation + HttpUtility.HtmlEncode(Cryptography.Decrypt(locStreamReader.ReadLine())) + "<br>";
+                                locFileContent = locFileContent + HttpUtility.HtmlEncode(Cryptography.Decrypt(locStreamReader.ReadLine())) + "<br>";
                             } while (locStreamReader.Peek() != -1);
                         }
                     }
                 }
-                dvLog.InnerHtml = locFileLocation;
+                dvLog.InnerHtml = locFileContent;
             }
             catch (Exception ex)
             {

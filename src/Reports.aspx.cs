@@ -211,10 +211,10 @@ namespace PelviNix
                 this.UsersTree.Nodes.Add(parentNode);
                 UsersTree.ExpandAll();
             }
-            catch (Exception generatedExceptionName)
+            catch (Exception ex)
             {
 
-                ErrorHandler.WriteError(generatedExceptionName.Message);
+                ErrorHandler.WriteError(ex.Message);
             }
         }
 
@@ -499,8 +499,8 @@ namespace PelviNix
         {
             var fromdate = new ReportParameter("pFromDate", Convert.ToDateTime(IDDateStart.Text).ToString(DateTimeHelper.DateOutputFormat));
             var todate = new ReportParameter("pToDate", Convert.ToDateTime(IDDateEnd.Text).ToString(DateTimeHelper.DateOutputFormat));
-            var rptId = new ReportParameter[] { fromdate, todate };
-            IDGridReportViewer.LocalReport.SetParameters(rptId);
+            var reportParameters = new ReportParameter[] { fromdate, todate };
+            IDGridReportViewer.LocalReport.SetParameters(reportParameters);
         }
 
         public void SetReportParametersGraph()
@@ -508,8 +508,8 @@ namespace PelviNix
             var fromdate = new ReportParameter("pFromDate", Convert.ToDateTime(IDDateStart.Text).ToString(DateTimeHelper.DateOutputFormat));
             var todate = new ReportParameter("pToDate", Convert.ToDateTime(IDDateEnd.Text).ToString(DateTimeHelper.DateOutputFormat));
             var pDisplayDetails = new ReportParameter("pDisplayDetails", IDChkViewCallDetail.Checked ? "Yes" : "No");
-            var rptId = new ReportParameter[] { fromdate, todate, pDisplayDetails };
-            IDGridReportViewer.LocalReport.SetParameters(rptId);
+            var reportParameters = new ReportParameter[] { fromdate, todate, pDisplayDetails };
+            IDGridReportViewer.LocalReport.SetParameters(reportParameters);
         }
         public void SetReportParametersExcelCr()
         {
@@ -545,8 +545,8 @@ namespace PelviNix
              var pANIDetails= new ReportParameter("pANIDetails", _gridKeys["19"]);
              var pBookmarks = new ReportParameter("pBookmarks", _gridKeys["20"]);
              var pSerialNo = new ReportParameter("pSerialNo", _gridKeys["21"]);
-             var rptId = new[] { fromdate, todate, pGroupName, pUserName, pDuration, pExtensionID, pFileName, pStartTime, pCallTime, pCallComment, pExtensionName, pCallerCalleeNumber, pTag, pRODCustName, pRODCustNum, pRODCustInfo2, pRODCustInfo3, pRODCustInfo4, pANIName, pANIPhone, pANIDetails, pBookmarks, pSerialNo };
-            IDGridReportViewer.LocalReport.SetParameters(rptId);
+             var reportParameters = new[] { fromdate, todate, pGroupName, pUserName, pDuration, pExtensionID, pFileName, pStartTime, pCallTime, pCallComment, pExtensionName, pCallerCalleeNumber, pTag, pRODCustName, pRODCustNum, pRODCustInfo2, pRODCustInfo3, pRODCustInfo4, pANIName, pANIPhone, pANIDetails, pBookmarks, pSerialNo };
+            IDGridReportViewer.LocalReport.SetParameters(reportParameters);
         }
         
         public void PopulateXAxis()
@@ -833,7 +833,7 @@ namespace PelviNix
                 _reportRequest = new ReportRequest { QueryParameter = new QueryParameter() };
             }
 
-            _reportRequest.ReportType = (ReportType)Enum.Parse(typeof(ReportType), "0");
+            _reportRequest.ReportType = ReportType.Excel;
 
             _reportRequest.XAxisData = (XAxisData)Enum.Parse(typeof(XAxisData), ddlXAxisCR.SelectedValue);
             _reportRequest.GroupData = (GroupData)Enum.Parse(typeof(GroupData), ddlDataItemCR.SelectedValue);

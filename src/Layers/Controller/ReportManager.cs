@@ -645,8 +645,8 @@ namespace PelviNix.Layers.Controller
                         reportRequest.QueryParameter.OptionString += datetimeCriteria;
                         break;
                     case 7:
-                        var duration = " AND RIGHT(CI.StartTime, 6) LIKE '%" + searchCriteria + "%'";
-                        reportRequest.QueryParameter.OptionString += duration;
+                        var callTimeCriteria = " AND RIGHT(CI.StartTime, 6) LIKE '%" + searchCriteria + "%'";
+                        reportRequest.QueryParameter.OptionString += callTimeCriteria;
                         break;
                     case 8:
                         var callCommentCriteria = " AND CI.CALL_COMMENT LIKE '%" + searchCriteria + "%'";
@@ -809,8 +809,8 @@ namespace PelviNix.Layers.Controller
                         reportRequest.QueryParameter.OptionString += datetimeCriteria;
                         break;
                     case 7:
-                        var duration = " AND RIGHT(CI.StartTime, 6) LIKE '%" + searchCriteria + "%'";
-                        reportRequest.QueryParameter.OptionString += duration;
+                        var callTimeCriteria = " AND RIGHT(CI.StartTime, 6) LIKE '%" + searchCriteria + "%'";
+                        reportRequest.QueryParameter.OptionString += callTimeCriteria;
                         break;
                     case 8:
                         var callCommentCriteria = " AND CI.CALL_COMMENT LIKE '%" + searchCriteria + "%'";
@@ -966,8 +966,8 @@ namespace PelviNix.Layers.Controller
                         reportRequest.QueryParameter.OptionString += datetimeCriteria;
                         break;
                     case 7:
-                        var duration = " AND RIGHT(CI.StartTime, 6) LIKE '%" + searchCriteria + "%'";
-                        reportRequest.QueryParameter.OptionString += duration;
+                        var callTimeCriteria = " AND RIGHT(CI.StartTime, 6) LIKE '%" + searchCriteria + "%'";
+                        reportRequest.QueryParameter.OptionString += callTimeCriteria;
                         break;
                     case 8:
                         var callCommentCriteria = " AND CI.CALL_COMMENT LIKE '%" + searchCriteria + "%'";
@@ -1123,8 +1123,8 @@ namespace PelviNix.Layers.Controller
                         reportRequest.QueryParameter.OptionString += datetimeCriteria;
                         break;
                     case 7:
-                        var duration = " AND RIGHT(CI.StartTime, 6) LIKE '%" + searchCriteria + "%'";
-                        reportRequest.QueryParameter.OptionString += duration;
+                        var callTimeCriteria = " AND RIGHT(CI.StartTime, 6) LIKE '%" + searchCriteria + "%'";
+                        reportRequest.QueryParameter.OptionString += callTimeCriteria;
                         break;
                     case 8:
                         var callCommentCriteria = " AND CI.CALL_COMMENT LIKE '%" + searchCriteria + "%'";
