@@ -30,7 +30,7 @@ namespace PelviNix
             if (Session["Users"] != null)
             {
                 clsUsers _clsUsers = (clsUsers)Session["Users"];
-                ErrorHandler.LogoutStatus(Convert.ToString(_clsUsers.UserName));
+                ErrorHandler.LogoutStatus(_clsUsers.UserName);
             }
         }
 

@@ -161,7 +161,7 @@ namespace PelviNix
                 {
                     CreateForAuhenticationTicket();
                     CheckAutoLoginCookies();
-                    ErrorHandler.loginStatus(Convert.ToString(_users.UserName));
+                    ErrorHandler.loginStatus(_users.UserName);
                     AddSessionVariables();
                     Response.Redirect("Search.aspx", true);
                 }

@@ -36,18 +36,17 @@ namespace PelviNix
                 Response.Redirect("default.aspx", true);
             }
             UsersTree.Attributes.Add("onclick", "OnTreeClick(event)");
-            if (Request.IsAuthenticated == true)
+            if (Request.IsAuthenticated)
             {
                 try
                 {
                     if (!IsPostBack)
                     {
                         GetUsersTree(0);
-                        string sValue = "1000::1";
                         var nd = new TreeNode
                         {
                             Text = "Parent",
-                            Value = sValue
+                            Value = "1000::1"
                         };
                         initTreeView(nd);
                         UsersTree.Nodes.Add(nd);
@@ -133,7 +132,7 @@ namespace PelviNix
                 getTree.AcceptChanges();
 
                 string[] Values = N.Value.Split(':');
-                string ParentGroupID = Convert.ToString(Values[0]);
+                string ParentGroupID = Values[0];
                 System.Data.DataRow dr;
 
                 foreach (System.Data.DataRow drW in _tbl.Rows)
@@ -200,9 +199,7 @@ namespace PelviNix
         {
             var reportTypeValue = ReportType.SelectedValue;
             var reportByValue = ReportBy.SelectedValue;
-            string stDateStart = "";
-
-            stDateStart = (txtDateStart.Text == "") ? "" : Convert.ToDateTime(txtDateStart.Text).ToString("yyyyMMdd");
+            string stDateStart = (txtDateStart.Text == "") ? "" : Convert.ToDateTime(txtDateStart.Text).ToString("yyyyMMdd");
 
             string stDateEnd = (txtDateEnd.Text == "") ? "" : Convert.ToDateTime(txtDateEnd.Text).ToString("yyyyMMdd");
             var qaFormId = selectedForm.Value;
@@ -336,11 +333,9 @@ namespace PelviNix
 
         public void SetReportParameters(double totalScore)
         {
-            var stParam = "pFromDate";
-            var pFromDate = new Microsoft.Reporting.WebForms.ReportParameter(stParam, (txtDateStart.Text == "") ? "" : Convert.ToDateTime(txtDateStart.Text).ToString(DateTimeHelper.DateOutputFormat));
+            var pFromDate = new Microsoft.Reporting.WebForms.ReportParameter("pFromDate", (txtDateStart.Text == "") ? "" : Convert.ToDateTime(txtDateStart.Text).ToString(DateTimeHelper.DateOutputFormat));
 
-            stParam = "pToDate";
-            var pToDate = new Microsoft.Reporting.WebForms.ReportParameter(stParam, (txtDateEnd.Text == "") ? "" : Convert.ToDateTime(txtDateEnd.Text).ToString(DateTimeHelper.DateOutputFormat));
+            var pToDate = new Microsoft.Reporting.WebForms.ReportParameter("pToDate", (txtDateEnd.Text == "") ? "" : Convert.ToDateTime(txtDateEnd.Text).ToString(DateTimeHelper.DateOutputFormat));
             var pUserName = new Microsoft.Reporting.WebForms.ReportParameter("pFormName", txtQAForm.Value);
 
             var paramTotalScore = new Microsoft.Reporting.WebForms.ReportParameter("paramTotalScore", ("[Score: " + totalScore + "]"));

@@ -136,7 +136,7 @@ namespace PelviNix
                 newTbl.Columns.Add(this._col);
                 newTbl.AcceptChanges();
                 string[] nodeValues = N.Value.Split(':');
-                string ParentGroupID = Convert.ToString(nodeValues[0]);
+                string ParentGroupID = nodeValues[0];
                 foreach (DataRow _dr in this._tbl.Rows)
                 {
                     if ((_dr["ParentGroupID"].ToString() == ParentGroupID) && (_dr["ParentGroupID"].ToString() != _dr["GroupID"].ToString()))

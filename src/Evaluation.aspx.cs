@@ -148,7 +148,7 @@ namespace PelviNix
                 tempTbl.AcceptChanges();
 
                 string[] szTemp = N.Value.Split(':');
-                var mParentID = Convert.ToString(szTemp[0]);
+                var mParentID = szTemp[0];
 
                 DataRow oRow;
                 foreach (DataRow dRow in _tbl.Rows)

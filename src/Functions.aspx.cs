@@ -109,8 +109,7 @@ namespace PelviNix
             string result;
             try
             {
-                string res = ClsDao.DelCallList(CallIDs).ToString();                          
-                 result = res;
+                result = ClsDao.DelCallList(CallIDs).ToString();
             }
             catch (Exception)
             {
@@ -132,7 +131,7 @@ namespace PelviNix
                 
                 IList<Product> productModels = ProductRepository.FillProducts(tableName, sidx, sord, page, rows);           
                 int totalpages = 1;
-                int pageSize = Convert.ToInt32(rows);
+                int pageSize = rows;
                 int count = totalRows;
                 if (count > pageSize)
                 {
@@ -171,7 +170,7 @@ namespace PelviNix
                 IList<Product> productModels = ProductRepository.FillProducts(tableName, sidx, sord, page, rows);
                 
                 int totalpages = 1;
-                int pageSize = Convert.ToInt32(rows);
+                int pageSize = rows;
                 int count = ProductRepository.GetTotalRowCount();
                 if (count > pageSize)
                 {
@@ -367,7 +366,7 @@ namespace PelviNix
         [WebMethod]
         public static string SaveEvaluationForm(string txtCompaign, string StartDate, string EndDate, string chkActiveAfterDate, string isShared, string surveyID)
         {
-            string result=""; ;
+            string result="";
             try
             {
                 clsUsers objUsers = GetUserProperties();
@@ -467,7 +466,7 @@ namespace PelviNix
 
                 DataSet ds = (page == 1) ? ClsDao.SurveyList_GetData(tableName, sidx, sord, page, rows) : ClsDao.SurveyList_GetDataPaging(tableName, sidx, sord, page, rows);
 
-                int pageSize = Convert.ToInt32(rows);
+                int pageSize = rows;
                 int count = totalRows;
                 int totalpages = 1;
 
@@ -506,7 +505,7 @@ namespace PelviNix
                 DataSet ds = (page == 1) ? ClsDao.SurveyList_GetData(tableName, sidx, sord, page, rows) : ClsDao.SurveyList_GetDataPaging(tableName, sidx, sord, page, rows);
 
                 int totalpages = 1;
-                int pageSize = Convert.ToInt32(rows);
+                int pageSize = rows;
                 int count = CampaignList.GetTotalRowCount();
                 if (count > pageSize)
                 {
@@ -705,7 +704,7 @@ namespace PelviNix
                 Evaluation.SetTotalRowCount(totalRows);
 
                 DataSet ds = (page == 1) ? ClsDao.GetEvalList(tableName, sidx, sord, page, rows) : ClsDao.GetEvalListPaging(tableName, sidx, sord, page, rows);               
-                int pageSize = Convert.ToInt32(rows);
+                int pageSize = rows;
                 int count = totalRows; 
 
                 int totalpages = 0;
@@ -747,7 +746,7 @@ namespace PelviNix
 
                 DataSet ds = (page == 1) ? ClsDao.GetEvalList(tableName, sidx, sord, page, rows) : ClsDao.GetEvalListPaging(tableName, sidx, sord, page, rows);
                 int totalpages = 1;
-                int pageSize = Convert.ToInt32(rows);
+                int pageSize = rows;
                 int count = Evaluation.GetTotalRowCount();
                 if (count > pageSize)
                 {
@@ -818,7 +817,7 @@ namespace PelviNix
                 sb.Append(SurrondWithQuote(Sdate.Date.ToString("d")) + ", ");
                 DateTime Edate = Convert.ToDateTime(dr1["ExpireOnIDX"].ToString());
                 sb.Append(SurrondWithQuote(Edate.Date.ToString("d")) + ", ");
-                if ((bool)dr1["PublishIDX"] == true)
+                if ((bool)dr1["PublishIDX"])
                 {
                     sb.Append(SurrondWithQuote("Published") + ", ");
                     sb.Append(SurrondWithQuote("1"));

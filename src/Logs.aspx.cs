@@ -219,7 +219,7 @@ namespace PelviNix
                     lnkbtnFileLocation = (LinkButton)grv.Cells[0].FindControl("lnkDownLoadFile");
                     if (chkbox.Checked)
                     {
-                        strFileName = System.Convert.ToString(lnkbtnFileLocation.Text);
+                        strFileName = lnkbtnFileLocation.Text;
                         try
                         {
                             var logFilePath = GetLogFilePath(strFileName);

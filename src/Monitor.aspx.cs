@@ -129,7 +129,7 @@ namespace PelviNix
                 tempTbl.AcceptChanges();
 
                 var szTemp = n.Value.Split(':');
-                var mParentId = Convert.ToString(szTemp[0]);
+                var mParentId = szTemp[0];
 
                 DataRow oRow;
 

@@ -261,7 +261,7 @@ namespace PelviNix
                 char[] character = ":".ToCharArray();
                 string[] strvalue = treeNode.Value.Split(character);
 
-                string groupId = Convert.ToString(strvalue[0]);
+                string groupId = strvalue[0];
 
                 foreach (DataRow dr in _tbl.Rows)
                 {

@@ -169,7 +169,7 @@ namespace PelviNix
                 locTable.AcceptChanges();
 
                 string[] Val = N.Value.Split(':');
-                string ParentID = System.Convert.ToString(Val[0]);
+                string ParentID = Val[0];
 
                 DataRow _row;
                 foreach (DataRow rowMain in _tbl.Rows)

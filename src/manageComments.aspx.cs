@@ -16,9 +16,9 @@ namespace PelviNix
             // edited text is kept.
             if (!IsPostBack && Request.QueryString.Count > 0 && Request.QueryString[0]!=null)
             {
-                txtCallID.Value = Convert.ToString(Request.QueryString[0]);
+                txtCallID.Value = Request.QueryString[0];
 
-                txtComments.Text = ClsDao.GetCommentById(Convert.ToString(Request.QueryString[0]));
+                txtComments.Text = ClsDao.GetCommentById(Request.QueryString[0]);
             }
         }
     }

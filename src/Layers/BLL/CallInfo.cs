@@ -41,8 +41,7 @@ namespace PelviNix.Layers.BLL
             }
             else
             {
-                int newDay = day + 1;
-                CallDate = new DateTime(year, month, newDay);
+                CallDate = new DateTime(year, month, day + 1);
             }
         }
 
@@ -63,8 +62,7 @@ namespace PelviNix.Layers.BLL
             }
             else
             {
-                int newDay = day + 1;
-                CallDate = new DateTime(year, month, newDay);
+                CallDate = new DateTime(year, month, day + 1);
             }
         }
 

@@ -18,8 +18,7 @@ namespace PelviNix.Layers.BLL
 
         public static List<GroupData> GetGroupData()
         {
-            var xElems = EnumToList<GroupData>();
-            return xElems;
+            return EnumToList<GroupData>();
         }
 
         public static List<YAxisData> GetYAxisData()
