@@ -85,10 +85,8 @@ namespace PelviNix
                 if (users != null)
                     return Convert.ToInt16(users.UserType);
             }
-            {
-                HttpContext.Current.Response.Redirect("Default.aspx", true);
-                return 1;
-            }
+            HttpContext.Current.Response.Redirect("Default.aspx", true);
+            return 1;
         }
         private void GetUsersTree(short Type)
         {

@@ -695,7 +695,7 @@ namespace PelviNix
                                                         new XElement("DurationEnd", IDDurationEnd.Text),
                                                         new XElement("TalkTime", IDDurationLimit.SelectedItem.Text)));
             }
-            xdocSave.Save((GetTemplateFilePath));
+            xdocSave.Save(GetTemplateFilePath);
             var message1 = "document.getElementById('" + divPopupStatus.ClientID + "').innerHTML='Template Save successfully!' " +
                 ";setTimeout(function(){document.getElementById('" + divPopupStatus.ClientID + "').style.display='none';},5000);";
             Page.ClientScript.RegisterStartupScript(GetType(), "alertkey", message1, true);
@@ -799,7 +799,7 @@ namespace PelviNix
             if (xResult != null)
             {
                 xResult.Remove();
-                xdocSave.Save((GetTemplateFilePath));
+                xdocSave.Save(GetTemplateFilePath);
                 LoadTemplateDdl();
             }
         }
