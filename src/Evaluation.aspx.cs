@@ -147,8 +147,8 @@ namespace PelviNix
                 tempTbl.Columns.Add(_col);
                 tempTbl.AcceptChanges();
 
-                string[] szTemp = N.Value.Split(':');
-                var mParentID = szTemp[0];
+                string[] nodeValues = N.Value.Split(':');
+                var mParentID = nodeValues[0];
 
                 DataRow oRow;
                 foreach (DataRow dRow in _tbl.Rows)

@@ -128,8 +128,8 @@ namespace PelviNix
                 tempTbl.Columns.Add(_col);
                 tempTbl.AcceptChanges();
 
-                var szTemp = n.Value.Split(':');
-                var mParentId = szTemp[0];
+                var nodeValues = n.Value.Split(':');
+                var mParentId = nodeValues[0];
 
                 DataRow oRow;
 
